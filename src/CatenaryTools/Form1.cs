@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace CatenaryTools
+{
+    public partial class Form1 : Form
+    {
+        public Form1()
+        {
+            InitializeComponent();
+         
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            CatenaryTools.common.peizhi pz = new common.peizhi();
+            pz.bo = Convert.ToDouble(textBox_bo.Text.Trim());
+            pz.kuan = Convert.ToDouble(textBox_width.Text.Trim());
+            pz.x = Convert.ToDouble(textBox_x.Text.Trim());
+            pz.y = Convert.ToDouble(textBox_Y.Text.Trim());
+            pz.r= Convert.ToDouble(textBox_r.Text.Trim());
+            pz.m1 = b1.Text.Trim();
+            pz.m2 = b2.Text.Trim();
+            pz.m3 = b3.Text.Trim();
+            CatenaryTools.common.comMeth.writeDWL(pz);
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            // The folder is created first so that a later save has somewhere to write.
+            if (!Directory.Exists("D:\\TelveVex\\"))
+            {
+                Directory.CreateDirectory("D:\\TelveVex\\");
+            }
+            string fpath = "D:\\TelveVex\\ccp.dwl";
+            // Without a saved file the boxes stay empty.
+            if (System.IO.File.Exists(fpath))
+            {
+
+                common.peizhi pred = CatenaryTools.common.comMeth.ReadDWL();
+                textBox_bo.Text = pred.bo.ToString();
+                textBox_width.Text = pred.kuan.ToString();
+                textBox_x.Text = pred.x.ToString();
+                textBox_Y.Text = pred.y.ToString();
+                textBox_r.Text = pred.r.ToString();
+                b1.Text = pred.m1;
+                b2.Text = pred.m2;
+                b3.Text = pred.m3;
+            }
+        }
+    }
+}
