@@ -14,7 +14,7 @@ namespace CatenaryTools
 
         private void button1_Click(object sender, EventArgs e)
         {
-            CatenaryTools.common.peizhi pz = new common.peizhi();
+            talvirel.common.peizhi pz = new talvirel.common.peizhi();
             pz.bo = Convert.ToDouble(textBox_bo.Text.Trim());
             pz.kuan = Convert.ToDouble(textBox_width.Text.Trim());
             pz.x = Convert.ToDouble(textBox_x.Text.Trim());
@@ -23,7 +23,7 @@ namespace CatenaryTools
             pz.m1 = b1.Text.Trim();
             pz.m2 = b2.Text.Trim();
             pz.m3 = b3.Text.Trim();
-            CatenaryTools.common.comMeth.writeDWL(pz);
+            talvirel.common.comMeth.writeDWL(pz);
         }
 
         private void Form1_Load(object sender, EventArgs e)
@@ -38,7 +38,7 @@ namespace CatenaryTools
             if (System.IO.File.Exists(fpath))
             {
 
-                common.peizhi pred = CatenaryTools.common.comMeth.ReadDWL();
+                talvirel.common.peizhi pred = talvirel.common.comMeth.ReadDWL();
                 textBox_bo.Text = pred.bo.ToString();
                 textBox_width.Text = pred.kuan.ToString();
                 textBox_x.Text = pred.x.ToString();
