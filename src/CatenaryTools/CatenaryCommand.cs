@@ -12,6 +12,8 @@ namespace CatenaryTools
     [RegenerationAttribute(RegenerationOption.Manual)]
     class CatenaryCommand:IExternalCommand
     {
+        //线的族名称
+        protected string familyName = "避雷线";
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             UIDocument uidoc = commandData.Application.ActiveUIDocument;
@@ -226,7 +228,7 @@ namespace CatenaryTools
         /// </summary>
         public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
         {
-            FamilySymbol  clsSymbol = GetFamilySymbolByName(doc, "避雷线");
+            FamilySymbol  clsSymbol = GetFamilySymbolByName(doc, familyName);
             FamilyInstance clsInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, clsSymbol);
             List<ElementId> clsElmId = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(clsInstance).ToList<ElementId>();
             ReferencePoint refPoint1 = doc.GetElement (clsElmId[0]) as ReferencePoint;

@@ -29,11 +29,11 @@ namespace CatenaryTools
         private void Form1_Load(object sender, EventArgs e)
         {
             // The folder is created first so that a later save has somewhere to write.
-            if (!Directory.Exists("D:\\TelveVex\\"))
+            if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
-                Directory.CreateDirectory("D:\\TelveVex\\");
+                Directory.CreateDirectory("D:\\LNRfaFolder\\");
             }
-            string fpath = "D:\\TelveVex\\ccp.dwl";
+            string fpath = "D:\\LNRfaFolder\\ccp.dwl";
             // Without a saved file the boxes stay empty.
             if (System.IO.File.Exists(fpath))
             {

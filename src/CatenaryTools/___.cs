@@ -44,6 +44,8 @@ namespace CatenaryTools
     [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual), Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
     class CatenaryDropperCommand : IExternalCommand
     {
+        //高：取双腕臂最高连接件较高的一侧
+        protected bool isGao = false;
         public Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
             UIDocument uiDoc = commandData.Application.ActiveUIDocument;
@@ -88,8 +90,8 @@ namespace CatenaryTools
                     }
                 }
                 // The side whose highest connector is lower is taken as the working side of the
-                // double arm.
-                if (GetMaxConnector2(aConnector).Origin.Z > GetMaxConnector2(bConnector).Origin.Z)
+                // double arm, or the higher one when isGao is set.
+                if ((GetMaxConnector2(aConnector).Origin.Z > GetMaxConnector2(bConnector).Origin.Z) != isGao)
                 {
                     ConnectorTop = bConnector;
                 }

@@ -22,6 +22,8 @@ namespace CatenaryTools
     [Transaction(TransactionMode.Manual), Regeneration(RegenerationOption.Manual)]
     class xiaDinew : IExternalCommand
     {
+        //高挑：取最高连接件较高的一组
+        protected bool isGao = false;
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             UIDocument uiDoc = commandData.Application.ActiveUIDocument;
@@ -76,9 +78,9 @@ namespace CatenaryTools
                             updownList_down.Add(lineConnector0[i]);
                         }
                     }
-                    // The group whose higher connector is lower is kept. Both groups need at least
-                    // two connectors, or GetMaxConnector2 throws.
-                    if (GetMaxConnector2(updownList_up).Origin.Z > GetMaxConnector2(updownList_down).Origin.Z)
+                    // The group whose higher connector is lower is kept, or the higher one when
+                    // isGao is set. Both groups need at least two connectors, or GetMaxConnector2 throws.
+                    if ((GetMaxConnector2(updownList_up).Origin.Z > GetMaxConnector2(updownList_down).Origin.Z) != isGao)
                     {
                         maxCnt = updownList_down;
                     }
