@@ -39,7 +39,6 @@ namespace Autodesk.Revit.DB
         }
 
         public bool IsFamilyDocument { get; private set; }
-        public bool IsClosed { get; private set; }
         public FamilyManager FamilyManager { get; private set; }
         public Creation.Document Create { get { return new Creation.Document(this); } }
         public Creation.FamilyItemFactory FamilyCreate { get { return new Creation.FamilyItemFactory(this); } }
@@ -102,7 +101,7 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public bool Close() { IsClosed = true; return true; }
+        public bool Close() { return true; }
 
         /// <summary>Loads a family that SaveAs wrote; false when a family of that name is loaded.</summary>
         public bool LoadFamily(string filename, out Family family)
@@ -226,7 +225,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> PlacementPointIds = new List<ElementId>();
         public FamilySymbol Symbol { get; internal set; }
         public MEPModel MEPModel { get; } = new MEPModel();
-        public Face HostFace { get; internal set; }
 
         public override GeometryElement get_Geometry(Options options)
         {
@@ -251,13 +249,11 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; private set; }
     }
 
-    public class ConnectorSet : IEnumerable
+    public class ConnectorSet
     {
-        internal readonly List<Connector> items = new List<Connector>();
-        public int Size { get { return items.Count; } }
+        readonly List<Connector> items = new List<Connector>();
         public void Insert(Connector connector) { items.Add(connector); }
         public ConnectorSetIterator ForwardIterator() { return new ConnectorSetIterator(items); }
-        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
 
     public class ConnectorSetIterator
@@ -298,7 +294,6 @@ namespace Autodesk.Revit.DB
     public class ModelCurve : CurveElement { }
     public class ModelArc : ModelCurve { }
     public class ModelNurbSpline : ModelCurve { }
-    public class ModelLine : ModelCurve { }
 
     public class CurveByPoints : CurveElement
     {
@@ -332,7 +327,7 @@ namespace Autodesk.Revit.DB
 
     public class Definition { public string Name { get; internal set; } }
 
-    public class FamilyParameter { public Definition Definition { get; internal set; } public bool IsInstance { get; internal set; } }
+    public class FamilyParameter { public Definition Definition { get; internal set; } }
     public class FamilyType { public string Name { get; internal set; } }
 
     public class FamilyManager
@@ -350,7 +345,7 @@ namespace Autodesk.Revit.DB
         {
             doc.CheckModifiable();
             if (Parameters.Any(p => p.Definition.Name == parameterName)) throw new Exceptions.ArgumentException("The parameter name is already in use.");
-            FamilyParameter fp = new FamilyParameter { Definition = new Definition { Name = parameterName }, IsInstance = isInstance };
+            FamilyParameter fp = new FamilyParameter { Definition = new Definition { Name = parameterName } };
             Parameters.Add(fp);
             return fp;
         }
@@ -391,18 +386,15 @@ namespace Autodesk.Revit.DB
 
     public static class UnitUtils
     {
-        public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit)
-        {
-            if (displayUnit != DisplayUnitType.DUT_MILLIMETERS) throw new NotSupportedException(displayUnit.ToString());
-            return value / 304.8;
-        }
+        /// <summary>Millimetres, the one unit that the add-in converts, to feet.</summary>
+        public static double ConvertToInternalUnits(double value, DisplayUnitType displayUnit) { return value / 304.8; }
     }
 
-    public enum DisplayUnitType { DUT_MILLIMETERS, DUT_METERS, DUT_DECIMAL_FEET }
-    public enum BuiltInParameter { INVALID, MATERIAL_ID_PARAM }
-    public enum BuiltInParameterGroup { INVALID, PG_ADSK_MODEL_PROPERTIES }
-    public enum BuiltInCategory { INVALID, OST_Materials }
-    public enum ParameterType { Invalid, Material }
+    public enum DisplayUnitType { DUT_MILLIMETERS }
+    public enum BuiltInParameter { MATERIAL_ID_PARAM }
+    public enum BuiltInParameterGroup { PG_ADSK_MODEL_PROPERTIES }
+    public enum BuiltInCategory { OST_Materials }
+    public enum ParameterType { Material }
 }
 
 namespace Autodesk.Revit.Creation
@@ -420,7 +412,6 @@ namespace Autodesk.Revit.Creation
             if (face == null || symbol == null) throw new Exceptions.ArgumentNullException(face == null ? "face" : "symbol");
             FamilyInstance fi = symbol.NewInstance();
             fi.Location = new LocationPoint(location);
-            fi.HostFace = face;
             return fi;
         }
 
@@ -434,7 +425,7 @@ namespace Autodesk.Revit.Creation
 
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane)
         {
-            ModelCurve mc = curve is Arc ? new ModelArc() : curve is NurbSpline ? new ModelNurbSpline() : curve is Line ? (ModelCurve)new ModelLine() : new ModelCurve();
+            ModelCurve mc = curve is Arc ? new ModelArc() : curve is NurbSpline ? (ModelCurve)new ModelNurbSpline() : new ModelCurve();
             doc.AddNew(mc).GeometryCurve = curve;
             return mc;
         }

@@ -17,19 +17,15 @@ namespace Autodesk.Revit.DB
         public double Z { get; private set; }
         public static XYZ Zero { get { return new XYZ(0, 0, 0); } }
         public static XYZ BasisX { get { return new XYZ(1, 0, 0); } }
-        public static XYZ BasisY { get { return new XYZ(0, 1, 0); } }
         public static XYZ BasisZ { get { return new XYZ(0, 0, 1); } }
 
         public XYZ Add(XYZ source) { return this + source; }
         public XYZ Subtract(XYZ source) { return this - source; }
         public XYZ Multiply(double value) { return this * value; }
-        public XYZ Divide(double value) { return this / value; }
         public double GetLength() { return Math.Sqrt(X * X + Y * Y + Z * Z); }
         public double DistanceTo(XYZ source) { return (this - source).GetLength(); }
-        public double DotProduct(XYZ source) { return X * source.X + Y * source.Y + Z * source.Z; }
         public XYZ CrossProduct(XYZ s) { return new XYZ(Y * s.Z - Z * s.Y, Z * s.X - X * s.Z, X * s.Y - Y * s.X); }
         public XYZ Normalize() { double l = GetLength(); return l == 0 ? Zero : this / l; }
-        public bool IsAlmostEqualTo(XYZ source) { return IsAlmostEqualTo(source, 1e-9); }
         public bool IsAlmostEqualTo(XYZ source, double tolerance)
         {
             return Math.Abs(X - source.X) <= tolerance && Math.Abs(Y - source.Y) <= tolerance && Math.Abs(Z - source.Z) <= tolerance;
@@ -37,9 +33,7 @@ namespace Autodesk.Revit.DB
 
         public static XYZ operator +(XYZ a, XYZ b) { return new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static XYZ operator -(XYZ a, XYZ b) { return new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
-        public static XYZ operator -(XYZ a) { return new XYZ(-a.X, -a.Y, -a.Z); }
         public static XYZ operator *(XYZ a, double v) { return new XYZ(a.X * v, a.Y * v, a.Z * v); }
-        public static XYZ operator *(double v, XYZ a) { return a * v; }
         public static XYZ operator /(XYZ a, double v) { return new XYZ(a.X / v, a.Y / v, a.Z / v); }
 
         public override string ToString()
