@@ -35,6 +35,7 @@ namespace Autodesk.Revit.DB
         public Document(bool isFamilyDocument = false)
         {
             IsFamilyDocument = isFamilyDocument;
+            ActiveView = new View { Document = this };
             if (isFamilyDocument) FamilyManager = new FamilyManager(this);
         }
 
@@ -45,6 +46,7 @@ namespace Autodesk.Revit.DB
         /// <summary>What the commands deleted, in order, for the host to report.</summary>
         public List<Element> Deleted { get; } = new List<Element>();
         public IEnumerable<Element> Elements { get { return elements.Values; } }
+        public View ActiveView { get; private set; }
 
         /// <summary>Adds an element without a transaction: how the host sets a scene up.</summary>
         public T Add<T>(T element) where T : Element
@@ -84,6 +86,8 @@ namespace Autodesk.Revit.DB
             List<ElementId> ids = new List<ElementId> { id };
             FamilyInstance fi = e as FamilyInstance;
             if (fi != null) ids.AddRange(fi.PlacementPointIds);
+            // As in Revit, deleting a host deletes the instances hosted on its faces.
+            foreach (FamilyInstance hosted in elements.Values.OfType<FamilyInstance>().Where(h => h.Host == e).ToList()) ids.AddRange(Delete(hosted.Id));
             foreach (ElementId d in ids) elements.Remove(d.IntegerValue);
             Deleted.Add(e);
             return ids;
@@ -155,6 +159,8 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Start() { return string.IsNullOrEmpty(name) ? throw new Exceptions.InvalidOperationException("A transaction group needs a name to start.") : TransactionStatus.Started; }
         public TransactionStatus Start(string groupName) { name = groupName; return Start(); }
         public TransactionStatus Commit() { return TransactionStatus.Committed; }
+        /// <summary>Commits the group, merged into one undo step.</summary>
+        public TransactionStatus Assimilate() { return TransactionStatus.Committed; }
     }
 
     public class FilteredElementCollector : IEnumerable<Element>
@@ -214,6 +220,7 @@ namespace Autodesk.Revit.DB
 
         internal FamilyInstance NewInstance()
         {
+            if (!IsActive) throw new Exceptions.ArgumentException("The symbol is not active.");
             FamilyInstance fi = Document.AddNew(new FamilyInstance { Symbol = this, Name = Name });
             foreach (string name in ParameterNames) fi.AddParameter(name);
             return fi;
@@ -224,6 +231,8 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<ElementId> PlacementPointIds = new List<ElementId>();
         public FamilySymbol Symbol { get; internal set; }
+        /// <summary>The element whose face hosts this instance.</summary>
+        public Element Host { get; internal set; }
         public MEPModel MEPModel { get; } = new MEPModel();
 
         public override GeometryElement get_Geometry(Options options)
@@ -231,7 +240,7 @@ namespace Autodesk.Revit.DB
             GeometryElement ge = new GeometryElement();
             if (Symbol != null && Symbol.Faces > 0)
             {
-                GeometryElement symbolGeometry = new GeometryElement { new Solid(Symbol.Faces) };
+                GeometryElement symbolGeometry = new GeometryElement { new Solid(Symbol.Faces, this) };
                 ge.Add(new GeometryInstance(symbolGeometry));
             }
             return ge;
@@ -308,7 +317,11 @@ namespace Autodesk.Revit.DB
 
     public class Form : Element { }
 
-    public class View : Element { }
+    public class View : Element
+    {
+        public ISet<ElementId> Hidden { get; } = new HashSet<ElementId>();
+        public void HideElements(ICollection<ElementId> elementIdSet) { foreach (ElementId id in elementIdSet) { Document.CheckModifiable(); Hidden.Add(id); } }
+    }
 
     public class PolyLine { }
 
@@ -412,6 +425,7 @@ namespace Autodesk.Revit.Creation
             if (face == null || symbol == null) throw new Exceptions.ArgumentNullException(face == null ? "face" : "symbol");
             FamilyInstance fi = symbol.NewInstance();
             fi.Location = new LocationPoint(location);
+            fi.Host = face.Owner;
             return fi;
         }
 

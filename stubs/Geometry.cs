@@ -77,11 +77,11 @@ namespace Autodesk.Revit.DB
 
     public class Solid : GeometryObject
     {
-        internal Solid(int faces) { Faces = new FaceArray(); for (int i = 0; i < faces; i++) Faces.Append(new Face()); }
+        internal Solid(int faces, Element owner) { Faces = new FaceArray(); for (int i = 0; i < faces; i++) Faces.Append(new Face { Owner = owner }); }
         public FaceArray Faces { get; private set; }
     }
 
-    public class Face : GeometryObject { }
+    public class Face : GeometryObject { internal Element Owner { get; set; } }
 
     public class FaceArray
     {

@@ -85,8 +85,8 @@ namespace talvirel.Tests
                 Assert.Equal(sag.Distance(At(droppers[i])), droppers[i].LookupParameter("L").AsDouble(), 9);
             }
             Assert.Empty(Placed(doc, "斜拉吊弦"));
-            Assert.Empty(Placed(doc, "参考面"));
-            Assert.Single(doc.Deleted);
+            Assert.Contains(Placed(doc, "参考面").Single().Id, doc.ActiveView.Hidden);
+            Assert.Empty(doc.Deleted);
         }
 
         [Theory]

@@ -63,7 +63,7 @@ namespace talvirel.Tests
         /// <summary>
         /// Checks each dropper span in placement order: the messenger's middle point 500 mm below the
         /// midpoint of its ends, the contact wire, 7 droppers whose L is the distance up to the sagged
-        /// messenger (640 mm less at the ends), 4 inclined droppers, and the temporary 参考面 gone.
+        /// messenger (640 mm less at the ends), 4 inclined droppers, and the temporary 参考面 hidden, not deleted.
         /// Returns the messenger's and contact wire's points of each span.
         /// </summary>
         protected static List<Tuple<List<XYZ>, List<XYZ>>> Spans(Document doc)
@@ -94,8 +94,8 @@ namespace talvirel.Tests
                 Near(Mid(bottom[0], bottom[1]), At(droppers[2]));
                 spans.Add(Tuple.Create(top, bottom));
             }
-            Assert.Empty(Placed(doc, "参考面"));
-            Assert.Equal(spans.Count, doc.Deleted.Count(e => e.Name == "参考面"));
+            Assert.Equal(spans.Count, Placed(doc, "参考面").Count(f => doc.ActiveView.Hidden.Contains(f.Id)));
+            Assert.Empty(doc.Deleted);
             return spans;
         }
     }

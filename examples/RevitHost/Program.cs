@@ -65,6 +65,7 @@ namespace RevitHost
             foreach (Element e in doc.Elements.Where(e => !before.Contains(e.Id) && !(e is ReferencePoint)))
                 Console.WriteLine("placed " + Describe(e));
             foreach (Element e in doc.Deleted) Console.WriteLine("deleted #" + e.Id + " " + e.Name);
+            foreach (ElementId id in doc.ActiveView.Hidden) Console.WriteLine("hidden #" + id + " " + doc.GetElement(id).Name);
             Console.WriteLine(className + ": " + result);
             return result;
         }

@@ -140,6 +140,7 @@ namespace CatenaryTools
         public FamilyInstance creatCKM(Document doc,  Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol ckmSymbol = GetFamilySymbolByName(doc, "参考面");
+            ckmSymbol.Activate();
             FamilyInstance ckmInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, ckmSymbol);
                 List<ElementId> ckmElmId = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(ckmInstance).ToList<ElementId>();
                 ReferencePoint refPoint1 = doc.GetElement(ckmElmId[0]) as ReferencePoint;
@@ -229,6 +230,7 @@ namespace CatenaryTools
         public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
         {
             FamilySymbol  clsSymbol = GetFamilySymbolByName(doc, familyName);
+            clsSymbol.Activate();
             FamilyInstance clsInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, clsSymbol);
             List<ElementId> clsElmId = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(clsInstance).ToList<ElementId>();
             ReferencePoint refPoint1 = doc.GetElement (clsElmId[0]) as ReferencePoint;
@@ -245,6 +247,7 @@ namespace CatenaryTools
         {
 
             FamilySymbol Symbol = GetFamilySymbolByName(doc, "接触网线");
+            Symbol.Activate();
             FamilyInstance jcxInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, Symbol);
 
             List<ElementId> jcxElmId = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(jcxInstance).ToList<ElementId>();

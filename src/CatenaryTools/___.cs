@@ -125,7 +125,7 @@ namespace CatenaryTools
                 List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
                 // The adaptive "参考面" instance is a temporary plane through the two messenger ends
                 // and the double-arm contact point. Vertical droppers are hosted on one of its
-                // faces, and it is deleted once they are placed.
+                // faces, and it is hidden once they are placed (deleting it would delete them).
                 FamilyInstance FamInstance = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
 
                 trans.Commit();
@@ -133,7 +133,7 @@ namespace CatenaryTools
                 Transaction trans1 = new Transaction(doc);
                 trans1.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
                 ImportInstanceToFaceAndCreatDiaos(doc, FamInstance, aConnectorTop, aConnectorBottom, diaoList);
-                doc.Delete(FamInstance.Id);
+                doc.ActiveView.HideElements(new List<ElementId> { FamInstance.Id });
                 trans1.Commit();
             transGroup.Commit();
         }
@@ -220,6 +220,7 @@ namespace CatenaryTools
         public FamilyInstance creatCKM(Document doc, Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol fa1 = GetFamilySymbolByName(doc, "参考面");
+            fa1.Activate();
             FamilyInstance AdapFamInst1 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fa1);
             List<ElementId> refids1 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(AdapFamInst1).ToList();
             ReferencePoint p1 = doc.GetElement(refids1[0]) as ReferencePoint;
@@ -297,6 +298,7 @@ namespace CatenaryTools
         public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
         {
             FamilySymbol fa1 = GetFamilySymbolByName(doc, "承力索");
+            fa1.Activate();
             FamilyInstance AdapFamInst1 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fa1);
             List<ElementId> refids1 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(AdapFamInst1).ToList();
             ReferencePoint p1 = doc.GetElement(refids1[0]) as ReferencePoint;
@@ -310,6 +312,7 @@ namespace CatenaryTools
         public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol fa1 = GetFamilySymbolByName(doc, "接触网线");
+            fa1.Activate();
             FamilyInstance AdapFamInst1 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fa1);
             List<ElementId> refids1 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(AdapFamInst1).ToList();
             ReferencePoint p1 = doc.GetElement(refids1[0]) as ReferencePoint;

@@ -164,6 +164,7 @@ namespace CatenaryTools
         public Autodesk.Revit.DB.FamilyInstance creatCKM(Document doc, Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol familySymbol = GetFamilySymbolByName(doc, "参考面");
+            familySymbol.Activate();
 
             FamilyInstance adaptiveComponentInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
             List<ElementId> pointIds = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(adaptiveComponentInstance).ToList();
@@ -257,6 +258,7 @@ namespace CatenaryTools
 
 
             FamilySymbol familySymbol = GetFamilySymbolByName(doc, "斜拉下锚");
+            familySymbol.Activate();
 
             FamilyInstance adaptiveComponentInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
             List<ElementId> pointIds = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(adaptiveComponentInstance).ToList();
@@ -270,6 +272,7 @@ namespace CatenaryTools
         public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol familySymbol = GetFamilySymbolByName(doc, "接触网线");
+            familySymbol.Activate();
 
             FamilyInstance adaptiveComponentInstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
             List<ElementId> pointIds = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(adaptiveComponentInstance).ToList();

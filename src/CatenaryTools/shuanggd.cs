@@ -198,9 +198,9 @@ namespace CatenaryTools
             Autodesk.Revit.DB.Transaction t1 = new Autodesk.Revit.DB.Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 5));
             t1.Start();
             ImportInstanceToFaceAndCreatDiaos(doc, fi, aConnectorTop, aConnectorBottom, diaoList);
-            // The reference face is only a temporary host. It is deleted in the same transaction
-            // that places the droppers.
-            doc.Delete(fi.Id);
+            // The reference face is only a temporary host. It is hidden in the same transaction
+            // that places the droppers, not deleted: deleting it would delete them too.
+            doc.ActiveView.HideElements(new List<ElementId> { fi.Id });
             t1.Commit();
 
 
@@ -330,6 +330,7 @@ namespace CatenaryTools
             // The face family must have at least three adaptive points, set to top a, bottom a and
             // top b. Those three points define the plane the vertical droppers are hosted on.
             FamilySymbol fs = GetFamilySymbolByName(doc, "参考面");
+            fs.Activate();
 
             FamilyInstance fi = Autodesk.Revit.DB.AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs);
 
@@ -420,6 +421,7 @@ namespace CatenaryTools
         public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
         {
             FamilySymbol fs = GetFamilySymbolByName(doc, "承力索");
+            fs.Activate();
 
             FamilyInstance fiCLS = Autodesk.Revit.DB.AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs);
 
@@ -439,6 +441,7 @@ namespace CatenaryTools
         public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol fs1 = GetFamilySymbolByName(doc, "接触网线");
+            fs1.Activate();
             FamilyInstance fiJCX = Autodesk.Revit.DB.AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs1);
 
             List<ElementId> Plist2 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(fiJCX).ToList();

@@ -146,9 +146,9 @@ namespace CatenaryTools
 			Transaction diao = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
 			diao.Start();
 			ImportInstanceToFaceAndCreatDiaos(doc, elm, aConnectorTop, aConnectorBottom,dlist1);
-			// The reference plane instance exists only to host droppers and is removed once they
-			// are placed.
-			doc.Delete(elm.Id);
+			// The reference plane instance exists only to host droppers. It is hidden once they are
+			// placed, not deleted: deleting a host deletes the droppers on its face.
+			doc.ActiveView.HideElements(new List<ElementId> { elm.Id });
 			diao.Commit();
 			transGroup11.Commit();
 
@@ -246,6 +246,7 @@ namespace CatenaryTools
         public FamilyInstance creatCKM(Document doc , Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol familySy = GetFamilySymbolByName(doc, "参考面");
+            familySy.Activate();
             FamilyInstance elm = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySy);
             List<ElementId> pointIdList = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(elm).ToList();
             ReferencePoint point1 = doc.GetElement(pointIdList[0]) as ReferencePoint;
@@ -351,6 +352,7 @@ namespace CatenaryTools
 		public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
 		{
 			FamilySymbol familySymbol = GetFamilySymbolByName(doc, "承力索");
+			familySymbol.Activate();
 			FamilyInstance doc2 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
 			List<ElementId> list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(doc2).ToList();
 			ReferencePoint referencePoint = doc.GetElement(list[0]) as ReferencePoint;
@@ -365,6 +367,7 @@ namespace CatenaryTools
 		public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
 		{
 			FamilySymbol familySymbol = GetFamilySymbolByName(doc, "接触网线");
+			familySymbol.Activate();
 			FamilyInstance doc2 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
 			List<ElementId>  list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(doc2).ToList();
 			ReferencePoint referencePoint = doc.GetElement(list[0]) as ReferencePoint;

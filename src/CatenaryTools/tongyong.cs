@@ -219,6 +219,7 @@ namespace CatenaryTools
         public FamilyInstance creatCKM(Document doc, Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol famsymbol = GetFamilySymbolByName(doc, "参考面");
+            famsymbol.Activate();
             // The three placement points are set in family order: first top connector, first
             // bottom connector, second top connector.
             FamilyInstance curFamIns = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, famsymbol);
@@ -310,6 +311,7 @@ namespace CatenaryTools
         {
 
             FamilySymbol famsymbol = GetFamilySymbolByName(doc, "通用线");
+            famsymbol.Activate();
             FamilyInstance curFamIns = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, famsymbol);
             List<ElementId> idList = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(curFamIns).ToList<ElementId>();
 
@@ -329,6 +331,7 @@ namespace CatenaryTools
         {
 
             FamilySymbol famsymbol = GetFamilySymbolByName(doc, "接触网线");
+            famsymbol.Activate();
             FamilyInstance curFamIns = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, famsymbol);
             List<ElementId> idList = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(curFamIns).ToList<ElementId>();
 

@@ -133,8 +133,8 @@ namespace CatenaryTools
             t.Start();
             //吊弦
             ImportInstanceToFaceAndCreatDiaos(doc, refFace, aConnectorTop, aConnectorBottom, diaoList);
-            //删除参考面
-            doc.Delete(refFace.Id);
+            //隐藏参考面(删除会连同吊弦一起删除)
+            doc.ActiveView.HideElements(new List<ElementId> { refFace.Id });
             t.Commit();
             tg.Commit();
         }
@@ -213,6 +213,7 @@ namespace CatenaryTools
             // The adaptive family "参考面" must have at least three placement points, or the indexing
             // below throws.
             FamilySymbol elmType = GetFamilySymbolByName(doc, "参考面");
+            elmType.Activate();
 
             FamilyInstance element = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, elmType);
 
@@ -304,6 +305,7 @@ namespace CatenaryTools
         public void creatCLS(Document doc, Connector aConnectorTop, Connector bConnectorTop)
         {
             FamilySymbol elmType = GetFamilySymbolByName(doc, "承力索");
+            elmType.Activate();
 
             FamilyInstance element = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, elmType);
 
@@ -326,6 +328,7 @@ namespace CatenaryTools
         public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol elmType = GetFamilySymbolByName(doc, "接触网线");
+            elmType.Activate();
 
             FamilyInstance element = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, elmType);
 

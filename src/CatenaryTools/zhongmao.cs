@@ -146,6 +146,7 @@ namespace CatenaryTools
         public FamilyInstance creatCKM(Document doc,Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
         {
             FamilySymbol fs = GetFamilySymbolByName(doc, "参考面");
+            fs.Activate();
             FamilyInstance instance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs);
             // Placement point order follows the adaptive family. Index 0, 1 and 2 must match how
             // "参考面" defines its points, or the plane is built through the wrong corners.
@@ -235,6 +236,7 @@ namespace CatenaryTools
         public void creatCLS(Document doc,Connector aConnectorTop, Connector bConnectorTop)
         {
             FamilySymbol fs = GetFamilySymbolByName(doc, "中锚拉线");
+            fs.Activate();
             FamilyInstance clinstance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs);
             List<ElementId> elementIds=AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(clinstance).ToList();
             ReferencePoint detailPoint1 = doc.GetElement(elementIds[0]) as ReferencePoint;
@@ -251,6 +253,7 @@ namespace CatenaryTools
         {
           
             FamilySymbol fs2 = GetFamilySymbolByName(doc, "接触网线");
+            fs2.Activate();
 
            var insatance2= AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs2);
             List<ElementId> elementIds2 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(insatance2).ToList();
