@@ -64,6 +64,14 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.InvalidOperationException("Modification of the document is forbidden. Typically, this is because there is no open transaction.");
         }
 
+        /// <summary>What a rollback restores: the elements and the deleted list as they are now.</summary>
+        internal Action Snapshot()
+        {
+            List<Element> kept = elements.Values.ToList();
+            int deleted = Deleted.Count;
+            return () => { elements.Clear(); foreach (Element e in kept) elements[e.Id.IntegerValue] = e; Deleted.RemoveRange(deleted, Deleted.Count - deleted); };
+        }
+
         internal T AddNew<T>(T element) where T : Element
         {
             CheckModifiable();
@@ -128,6 +136,7 @@ namespace Autodesk.Revit.DB
     {
         readonly Document doc;
         string name;
+        Action rollBack;
         public Transaction(Document document) { doc = document; }
         public Transaction(Document document, string name) { doc = document; this.name = name; }
 
@@ -136,6 +145,7 @@ namespace Autodesk.Revit.DB
             if (string.IsNullOrEmpty(name)) throw new Exceptions.InvalidOperationException("A transaction needs a name to start.");
             if (doc.openTransaction != null) throw new Exceptions.InvalidOperationException("Another transaction is already open in the document.");
             doc.openTransaction = this;
+            rollBack = doc.Snapshot();
             return TransactionStatus.Started;
         }
 
@@ -148,19 +158,29 @@ namespace Autodesk.Revit.DB
             return TransactionStatus.Committed;
         }
 
-        public void Dispose() { if (doc.openTransaction == this) doc.openTransaction = null; }
+        /// <summary>Rolls the transaction back when it is still open.</summary>
+        public void Dispose() { if (doc.openTransaction == this) { rollBack(); doc.openTransaction = null; } }
     }
 
-    public class TransactionGroup
+    public class TransactionGroup : IDisposable
     {
+        readonly Document doc;
         string name;
-        public TransactionGroup(Document document) { }
-        public TransactionGroup(Document document, string name) { this.name = name; }
-        public TransactionStatus Start() { return string.IsNullOrEmpty(name) ? throw new Exceptions.InvalidOperationException("A transaction group needs a name to start.") : TransactionStatus.Started; }
+        Action rollBack;
+        public TransactionGroup(Document document) { doc = document; }
+        public TransactionGroup(Document document, string name) { doc = document; this.name = name; }
+        public TransactionStatus Start()
+        {
+            if (string.IsNullOrEmpty(name)) throw new Exceptions.InvalidOperationException("A transaction group needs a name to start.");
+            rollBack = doc.Snapshot();
+            return TransactionStatus.Started;
+        }
         public TransactionStatus Start(string groupName) { name = groupName; return Start(); }
-        public TransactionStatus Commit() { return TransactionStatus.Committed; }
+        public TransactionStatus Commit() { rollBack = null; return TransactionStatus.Committed; }
         /// <summary>Commits the group, merged into one undo step.</summary>
-        public TransactionStatus Assimilate() { return TransactionStatus.Committed; }
+        public TransactionStatus Assimilate() { return Commit(); }
+        /// <summary>Rolls back every transaction of the group when it was neither committed nor assimilated.</summary>
+        public void Dispose() { if (rollBack != null) rollBack(); }
     }
 
     public class FilteredElementCollector : IEnumerable<Element>

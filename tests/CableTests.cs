@@ -19,9 +19,17 @@ namespace talvirel.Tests
         [Fact]
         public void SettingsSavedWithTheButtonComeBackInANewWindow()
         {
+            string shown = null;
             using (CatenaryTools.Form1 form = new CatenaryTools.Form1())
+            using (Timer timer = new Timer { Interval = 100 })
             {
                 form.Show();
+                // Saving with the boxes still empty shows a message (closed here) and writes nothing.
+                timer.Tick += (s, e) => { foreach (System.Windows.Forms.Form box in Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f != form).ToList()) { shown = box.Text; box.Close(); } };
+                timer.Start();
+                ((Button)form.Controls.Find("button1", false)[0]).PerformClick();
+                Assert.Equal("温馨提示", shown);
+                Assert.False(File.Exists("D:\\LNRfaFolder\\ccp.dwl"));
                 for (int i = 0; i < Fields.Length; i++) form.Controls.Find(Fields[i], false)[0].Text = Values[i];
                 ((Button)form.Controls.Find("button1", false)[0]).PerformClick();
             }
@@ -73,6 +81,7 @@ namespace talvirel.Tests
             {
                 t.Start();
                 Assert.True(doc.LoadFamily(rfa.rfaPath, out family));
+                t.Commit();
             }
             Assert.Contains("线缆材质", ((FamilySymbol)doc.GetElement(family.GetFamilySymbolIds().First())).ParameterNames);
         }

@@ -32,17 +32,19 @@ namespace CatenaryTools
                 List<Connector> conlistA=GetConnectors(connectorSetA);
                 List<Connector> conlistB = GetConnectors(connectorSetB);
                 // Continues only when each picked element has exactly one connector. Elements with
-                // none fail the count check here, and a null set makes GetConnectors throw, which
-                // the catch below reports.
+                // none, or with no connector set, fail the count check here.
                 if(conlistA.Count==conlistB.Count&&conlistB.Count==1)
                 {
                     Connector aConnector=conlistA[0];
                     Connector bConnector=conlistB[0];
-                    // The transaction name is made unique by adding part of a new GUID.
-                    Transaction trans = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-                    trans.Start();
-                    creatCLS(doc, aConnector, bConnector);
-                    trans.Commit();
+                    // The transaction name is made unique by adding part of a new GUID. Disposing
+                    // it rolls it back when creatCLS throws.
+                    using (Transaction trans = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                    {
+                        trans.Start();
+                        creatCLS(doc, aConnector, bConnector);
+                        trans.Commit();
+                    }
                 }
                 else
                 {
@@ -51,9 +53,10 @@ namespace CatenaryTools
             }
             catch (Exception ex)
             {
-                // Every failure is reported in a dialog, including cancelling the pick. The
-                // command still returns Succeeded, so Revit never rolls back on its own.
+                // Every failure is reported in a dialog, including cancelling the pick, and the
+                // command returns Failed.
                 TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
+                return Result.Failed;
             }
             return Result.Succeeded;
         }
@@ -340,6 +343,7 @@ namespace CatenaryTools
         }
         public static List<Connector> GetConnectors(ConnectorSet connectorSet)
         {
+            if (connectorSet == null) return new List<Connector>();
             ConnectorSetIterator csi = connectorSet.ForwardIterator();
             List<Connector> connectorList = new List<Connector>();
             while (csi.MoveNext())

@@ -15,11 +15,19 @@ namespace CatenaryTools
         private void button1_Click(object sender, EventArgs e)
         {
             talvirel.common.peizhi pz = new talvirel.common.peizhi();
-            pz.bo = Convert.ToDouble(textBox_bo.Text.Trim());
-            pz.kuan = Convert.ToDouble(textBox_width.Text.Trim());
-            pz.x = Convert.ToDouble(textBox_x.Text.Trim());
-            pz.y = Convert.ToDouble(textBox_Y.Text.Trim());
-            pz.r= Convert.ToDouble(textBox_r.Text.Trim());
+            try
+            {
+                pz.bo = Convert.ToDouble(textBox_bo.Text.Trim());
+                pz.kuan = Convert.ToDouble(textBox_width.Text.Trim());
+                pz.x = Convert.ToDouble(textBox_x.Text.Trim());
+                pz.y = Convert.ToDouble(textBox_Y.Text.Trim());
+                pz.r= Convert.ToDouble(textBox_r.Text.Trim());
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("宽度、波长、偏移X、偏移Y和半径必须是数字", "温馨提示");
+                return;
+            }
             pz.m1 = b1.Text.Trim();
             pz.m2 = b2.Text.Trim();
             pz.m3 = b3.Text.Trim();

@@ -31,8 +31,7 @@ namespace CatenaryTools
             {
                 TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
             }
-            // Returns Succeeded even when an exception is shown, and the same holds for the
-            // dropper command.
+            // Returns Succeeded even when an exception is shown.
             return Autodesk.Revit.UI.Result.Succeeded;
         }
 
@@ -108,6 +107,7 @@ namespace CatenaryTools
             catch (Exception ex)
             {
                 TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
+                return Autodesk.Revit.UI.Result.Failed;
             }
             return Autodesk.Revit.UI.Result.Succeeded;
         }
@@ -115,27 +115,33 @@ namespace CatenaryTools
         {
             // Both transactions sit in one group. The guide family's geometry has to be committed
             // before its face can be read by the second transaction.
-            TransactionGroup transGroup = new TransactionGroup(doc);
-            // Each name gets a random suffix taken from a GUID.
-            transGroup.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
-            Transaction trans = new Transaction(doc);
-            trans.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
-            creatCLS(doc, aConnectorTop, bConnectorTop);
-                creatJCX(doc, aConnectorBottom, bConnectorBottom);
-                List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
-                // The adaptive "参考面" instance is a temporary plane through the two messenger ends
-                // and the double-arm contact point. Vertical droppers are hosted on one of its
-                // faces, and it is hidden once they are placed (deleting it would delete them).
-                FamilyInstance FamInstance = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
+            using (TransactionGroup transGroup = new TransactionGroup(doc))
+            {
+                // Each name gets a random suffix taken from a GUID.
+                transGroup.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
+                using (Transaction trans = new Transaction(doc))
+                {
+                    trans.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
+                    creatCLS(doc, aConnectorTop, bConnectorTop);
+                    creatJCX(doc, aConnectorBottom, bConnectorBottom);
+                    List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
+                    // The adaptive "参考面" instance is a temporary plane through the two messenger ends
+                    // and the double-arm contact point. Vertical droppers are hosted on one of its
+                    // faces, and it is hidden once they are placed (deleting it would delete them).
+                    FamilyInstance FamInstance = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
 
-                trans.Commit();
+                    trans.Commit();
                 
-                Transaction trans1 = new Transaction(doc);
-                trans1.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
-                ImportInstanceToFaceAndCreatDiaos(doc, FamInstance, aConnectorTop, aConnectorBottom, diaoList);
-                doc.ActiveView.HideElements(new List<ElementId> { FamInstance.Id });
-                trans1.Commit();
-            transGroup.Commit();
+                    using (Transaction trans1 = new Transaction(doc))
+                    {
+                        trans1.Start("1" + System.Guid.NewGuid().ToString().Substring(0, 10));
+                        ImportInstanceToFaceAndCreatDiaos(doc, FamInstance, aConnectorTop, aConnectorBottom, diaoList);
+                        doc.ActiveView.HideElements(new List<ElementId> { FamInstance.Id });
+                        trans1.Commit();
+                    }
+                }
+                transGroup.Assimilate();
+            }
         }
 
 

@@ -46,11 +46,14 @@ namespace CatenaryTools
                     Connector aConnector = aConnectors[0];
                     Connector bConnector = bConnectors[0];
 
-                    // The GUID slice makes each transaction name different from the last.
-                    Transaction ts = new Transaction(document, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-                    ts.Start();
-                    creatCLS(document, aConnector, bConnector);
-                    ts.Commit();
+                    // The GUID slice makes each transaction name different from the last. Disposing
+                    // it rolls it back when creatCLS throws.
+                    using (Transaction ts = new Transaction(document, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                    {
+                        ts.Start();
+                        creatCLS(document, aConnector, bConnector);
+                        ts.Commit();
+                    }
                 }
                 else
                 {
@@ -61,9 +64,9 @@ namespace CatenaryTools
             {
                 
                 TaskDialog.Show("发生异常", ex.Message+ex.InnerException + ex.Source);
+                return Autodesk.Revit.UI.Result.Failed;
             }
-            // Succeeded is returned even after an exception or a rejected pick, so Revit never
-            // rolls back through the result code.
+            // Succeeded is returned after a rejected pick, which shows its message and places nothing.
             return Autodesk.Revit.UI.Result.Succeeded;
         }
         /// <summary>
@@ -368,8 +371,9 @@ namespace CatenaryTools
         /// </summary>
         public static List<Connector> GetConnectors(ConnectorSet connectorSet)
         {
-            // connectorSet must not be null. Items that are not Connector are skipped, and an
-            // empty set gives an empty list.
+            // Items that are not Connector are skipped, and an empty or null set gives an empty
+            // list, so a part without connectors gets the connector-count message.
+            if (connectorSet == null) return new List<Connector>();
             ConnectorSetIterator csi = connectorSet.ForwardIterator();
             List<Connector> connectors = new List<Connector>();
 

@@ -160,9 +160,10 @@ namespace CatenaryTools
             }
             catch (Exception e)
             {
-                // Errors, including a cancelled pick, are only shown in a dialog. The command
-                // still reports success below.
+                // Errors, including a cancelled pick, are shown in a dialog, and the command
+                // reports failure.
                 TaskDialog.Show("发生异常", e.Message + e.InnerException + e.Source);
+                return Autodesk.Revit.UI.Result.Failed;
 
             }
 
@@ -178,34 +179,37 @@ namespace CatenaryTools
 
             // Both transactions sit in one group so the whole span can be undone in one step.
             // Random names keep the group and transaction labels distinct between calls.
-            TransactionGroup transactionGroup1 = new Autodesk.Revit.DB.TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-            transactionGroup1.Start();
-            Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-            t.Start();
-            creatCLS(doc, aConnectorTop, bConnectorTop);
-            creatJCX(doc, aConnectorBottom, bConnectorBottom);
+            using (TransactionGroup transactionGroup1 = new Autodesk.Revit.DB.TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+            {
+                transactionGroup1.Start();
+                using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                {
+                    t.Start();
+                    creatCLS(doc, aConnectorTop, bConnectorTop);
+                    creatJCX(doc, aConnectorBottom, bConnectorBottom);
 
-            // This list is built before the reference face exists; it depends only on connector
-            // positions.
-            List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
-            FamilyInstance fi = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
+                    // This list is built before the reference face exists; it depends only on connector
+                    // positions.
+                    List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
+                    FamilyInstance fi = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
 
-            // This must commit before the droppers are placed. The reference face geometry is read
-            // from the committed adaptive instance.
-            t.Commit();
-
-
-            Autodesk.Revit.DB.Transaction t1 = new Autodesk.Revit.DB.Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 5));
-            t1.Start();
-            ImportInstanceToFaceAndCreatDiaos(doc, fi, aConnectorTop, aConnectorBottom, diaoList);
-            // The reference face is only a temporary host. It is hidden in the same transaction
-            // that places the droppers, not deleted: deleting it would delete them too.
-            doc.ActiveView.HideElements(new List<ElementId> { fi.Id });
-            t1.Commit();
+                    // This must commit before the droppers are placed. The reference face geometry is read
+                    // from the committed adaptive instance.
+                    t.Commit();
 
 
-
-            transactionGroup1.Commit();
+                    using (Autodesk.Revit.DB.Transaction t1 = new Autodesk.Revit.DB.Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 5)))
+                    {
+                        t1.Start();
+                        ImportInstanceToFaceAndCreatDiaos(doc, fi, aConnectorTop, aConnectorBottom, diaoList);
+                        // The reference face is only a temporary host. It is hidden in the same transaction
+                        // that places the droppers, not deleted: deleting it would delete them too.
+                        doc.ActiveView.HideElements(new List<ElementId> { fi.Id });
+                        t1.Commit();
+                    }
+                }
+                transactionGroup1.Assimilate();
+            }
 
         }
 

@@ -121,9 +121,9 @@ namespace CatenaryTools
             }
 			catch (Exception ex)
 			{
-				// Any exception ends the command with this dialog, and the command still returns
-				// Succeeded.
+				// Any exception ends the command with this dialog, and the command returns Failed.
 				TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
+				return Result.Failed;
 			}
 			return Result.Succeeded;
 		}
@@ -132,25 +132,31 @@ namespace CatenaryTools
 		public void execOK(Document doc, Connector aConnectorTop, Connector bConnectorTop, Connector aConnectorBottom, Connector bConnectorBottom)
 		{
 			// A group merges both transactions so the whole track becomes a single undo step.
-			TransactionGroup transGroup11 = new TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-			transGroup11.Start();
-			Transaction diao0 = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-			diao0.Start();
-			creatCLS(doc, aConnectorTop, bConnectorTop);
-			creatJCX(doc, aConnectorBottom, bConnectorBottom);
-			List<Dropper> dlist1= execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
-			FamilyInstance elm = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
-			diao0.Commit();
-			// The reference plane's geometry is read only in this second transaction, after the
-			// first commit has applied its point positions.
-			Transaction diao = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-			diao.Start();
-			ImportInstanceToFaceAndCreatDiaos(doc, elm, aConnectorTop, aConnectorBottom,dlist1);
-			// The reference plane instance exists only to host droppers. It is hidden once they are
-			// placed, not deleted: deleting a host deletes the droppers on its face.
-			doc.ActiveView.HideElements(new List<ElementId> { elm.Id });
-			diao.Commit();
-			transGroup11.Commit();
+			using (TransactionGroup transGroup11 = new TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+			{
+				transGroup11.Start();
+				using (Transaction diao0 = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+				{
+					diao0.Start();
+					creatCLS(doc, aConnectorTop, bConnectorTop);
+					creatJCX(doc, aConnectorBottom, bConnectorBottom);
+					List<Dropper> dlist1= execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
+					FamilyInstance elm = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
+					diao0.Commit();
+					// The reference plane's geometry is read only in this second transaction, after the
+					// first commit has applied its point positions.
+					using (Transaction diao = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+					{
+						diao.Start();
+						ImportInstanceToFaceAndCreatDiaos(doc, elm, aConnectorTop, aConnectorBottom,dlist1);
+						// The reference plane instance exists only to host droppers. It is hidden once they are
+						// placed, not deleted: deleting a host deletes the droppers on its face.
+						doc.ActiveView.HideElements(new List<ElementId> { elm.Id });
+						diao.Commit();
+					}
+				}
+				transGroup11.Assimilate();
+			}
 
 		}
 
@@ -340,7 +346,7 @@ namespace CatenaryTools
             }
             catch(Exception)
             {
-
+                throw;
             }
             
             // The return value is always null.

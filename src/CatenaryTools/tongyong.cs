@@ -19,7 +19,7 @@ namespace CatenaryTools
         /// Runs inside the Revit command context. Both supports are picked first, then each one's
         /// connector nearest the midpoint of the two support locations is chosen, and a single
         /// three-point wire is placed between those two connectors inside one transaction. Any
-        /// exception is shown in a dialog, and the command still returns Succeeded.
+        /// exception is shown in a dialog, and the command returns Failed.
         /// </summary>
         public Autodesk.Revit.UI.Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
@@ -44,11 +44,6 @@ namespace CatenaryTools
                 List<Connector> topConnectors = tongyong.GetConnectors(connectorSetTop);
                 List<Connector> bottomConnectors = tongyong.GetConnectors(connectorSetBottom);
 
-                LocationPoint lpBottom = bottomFamilyInstance.Location as LocationPoint;
-                LocationPoint lpTop = topFamilyInstance.Location as LocationPoint;
-                XYZ midPoint = new XYZ((lpBottom.Point.X + lpTop.Point.X) / 2.0, (lpBottom.Point.Y + lpTop.Point.Y) / 2.0, (lpBottom.Point.Z + lpTop.Point.Z) / 2.0);
-
-
                 // A null list means GetConnectorSet found no connector manager. An empty list
                 // means the element has no connectors. Both stop the command without a
                 // transaction.
@@ -57,6 +52,10 @@ namespace CatenaryTools
                     TaskDialog.Show("提示", "选择的节点缺少连接件");
                     return Result.Succeeded;
                 }
+
+                LocationPoint lpBottom = bottomFamilyInstance.Location as LocationPoint;
+                LocationPoint lpTop = topFamilyInstance.Location as LocationPoint;
+                XYZ midPoint = new XYZ((lpBottom.Point.X + lpTop.Point.X) / 2.0, (lpBottom.Point.Y + lpTop.Point.Y) / 2.0, (lpBottom.Point.Z + lpTop.Point.Z) / 2.0);
 
 
 
@@ -96,15 +95,18 @@ namespace CatenaryTools
 
 
 
-                // The GUID fragment gives each transaction a distinct name.
-                Transaction trans = new Transaction(doc, ("1") + System.Guid.NewGuid().ToString().Substring(0, 10));
-                trans.Start();
+                // The GUID fragment gives each transaction a distinct name. Disposing it rolls it
+                // back when creatCLS throws.
+                using (Transaction trans = new Transaction(doc, ("1") + System.Guid.NewGuid().ToString().Substring(0, 10)))
+                {
+                    trans.Start();
 
-                // creatCLS places the three adaptive points at the first connector, the straight
-                // midpoint and the second connector.
-                creatCLS(doc, aConnectorTop, bConnectorTop);
+                    // creatCLS places the three adaptive points at the first connector, the straight
+                    // midpoint and the second connector.
+                    creatCLS(doc, aConnectorTop, bConnectorTop);
 
-                trans.Commit();
+                    trans.Commit();
+                }
 
 
             }
@@ -112,6 +114,7 @@ namespace CatenaryTools
             {
 
                 TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
+                return Result.Failed;
             }
 
             return Result.Succeeded;

@@ -103,9 +103,9 @@ namespace CatenaryTools
             catch (Exception ex)
             {
                 TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
+                return Result.Failed;
             }
 
-            // Succeeded is returned even when an exception was caught and shown.
             return Result.Succeeded;
         }
 
@@ -114,29 +114,35 @@ namespace CatenaryTools
         {
             // The group merges both transactions below into one undo step, so the wires, the
             // reference face and the droppers are undone together.
-            TransactionGroup tg = new TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-            tg.Start();
-            Transaction tran = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-            tran.Start();
-            //承力索(双)
-            creatCLS(doc, aConnectorTop, bConnectorTop);
-            //接触线(双)
-            creatJCX(doc, aConnectorBottom, bConnectorBottom);
-            //计算吊
-            List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
-            //参考面
-            FamilyInstance refFace = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
-            // This is committed before the reference face's geometry is read, so the placement
-            // points set in creatCKM are in effect when that geometry is read.
-            tran.Commit();
-            Transaction t = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-            t.Start();
-            //吊弦
-            ImportInstanceToFaceAndCreatDiaos(doc, refFace, aConnectorTop, aConnectorBottom, diaoList);
-            //隐藏参考面(删除会连同吊弦一起删除)
-            doc.ActiveView.HideElements(new List<ElementId> { refFace.Id });
-            t.Commit();
-            tg.Commit();
+            using (TransactionGroup tg = new TransactionGroup(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+            {
+                tg.Start();
+                using (Transaction tran = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                {
+                    tran.Start();
+                    //承力索(双)
+                    creatCLS(doc, aConnectorTop, bConnectorTop);
+                    //接触线(双)
+                    creatJCX(doc, aConnectorBottom, bConnectorBottom);
+                    //计算吊
+                    List<Dropper> diaoList = execDiaoPoints(doc, aConnectorBottom, bConnectorBottom, aConnectorTop, bConnectorTop);
+                    //参考面
+                    FamilyInstance refFace = creatCKM(doc, aConnectorTop, bConnectorTop, aConnectorBottom, bConnectorBottom);
+                    // This is committed before the reference face's geometry is read, so the placement
+                    // points set in creatCKM are in effect when that geometry is read.
+                    tran.Commit();
+                    using (Transaction t = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                    {
+                        t.Start();
+                        //吊弦
+                        ImportInstanceToFaceAndCreatDiaos(doc, refFace, aConnectorTop, aConnectorBottom, diaoList);
+                        //隐藏参考面(删除会连同吊弦一起删除)
+                        doc.ActiveView.HideElements(new List<ElementId> { refFace.Id });
+                        t.Commit();
+                    }
+                }
+                tg.Assimilate();
+            }
         }
 
         public static List<Dropper> execDiaoPoints(Document doc, Connector aConnectorBottom, Connector bConnectorBottom, Connector aConnectorTop, Connector bConnectorTop)

@@ -48,18 +48,22 @@ namespace CatenaryTools
                 // and the catch below reports it.
                 Connector bConnector = aConnectors1[0];
 
-                // A random suffix gives each run a distinct transaction name.
-                Transaction trans = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10));
-                trans.Start();
-                creatCLS(doc, aConnector, bConnector);
+                // A random suffix gives each run a distinct transaction name. Disposing it rolls it
+                // back when creatCLS throws.
+                using (Transaction trans = new Transaction(doc, "1" + Guid.NewGuid().ToString().Substring(0, 10)))
+                {
+                    trans.Start();
+                    creatCLS(doc, aConnector, bConnector);
                
-                trans.Commit();
+                    trans.Commit();
+                }
             }
             catch (Exception ex)
             {
-                // Every failure, including a cancelled pick, is shown here, and the command still
-                // returns Succeeded. So Revit never rolls back through the Result.
+                // Every failure, including a cancelled pick, is shown here, and the command returns
+                // Failed.
                 TaskDialog.Show("发生异常",ex.Message+ex.InnerException+ex.Source);
+                return Result.Failed;
             }
             return Result.Succeeded;
         }

@@ -168,8 +168,8 @@ namespace talvirel.common
             referenceArrayArray.Append(referenceArray2);
             ReferenceArray referenceArray = new ReferenceArray();
             referenceArray.Append(nurbsCurveRefZ);
-            // A failed sweep only shows a message. familyInstance stays null and the method goes
-            // on to the save check.
+            // A failed sweep only shows a message. familyInstance stays null, no parameter is bound,
+            // and the method goes on to the save check.
             try
             {
                 familyInstance = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
@@ -180,7 +180,7 @@ namespace talvirel.common
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            BindParam(familyDoc, familyInstance);
+            if (familyInstance != null) BindParam(familyDoc, familyInstance);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
@@ -345,7 +345,7 @@ namespace talvirel.common
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            BindParam(familyDoc, familyInstance);
+            if (familyInstance != null) BindParam(familyDoc, familyInstance);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
@@ -505,7 +505,7 @@ namespace talvirel.common
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            BindParam(familyDoc, familyInstance);
+            if (familyInstance != null) BindParam(familyDoc, familyInstance);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
@@ -587,7 +587,7 @@ namespace talvirel.common
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            BindParam(familyDoc, familyInstance);
+            if (familyInstance != null) BindParam(familyDoc, familyInstance);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
