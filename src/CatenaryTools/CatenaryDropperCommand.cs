@@ -16,31 +16,6 @@ using System.IO;
 namespace CatenaryTools
 {
     [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual), Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
-    class AboutCommand : IExternalCommand
-    {
-        public Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
-        {
-            Autodesk.Revit.DB.Document doc = commandData.Application.ActiveUIDocument.Document;
-            try
-            {
-                TaskDialog.Show("温馨提示", "作者:dorvedor\n" +
-                    
-                    "联系方式:QQ10000001");
-            }
-            catch (Exception ex)
-            {
-                TaskDialog.Show("发生异常", ex.Message + ex.InnerException + ex.Source);
-            }
-            // Returns Succeeded even when an exception is shown.
-            return Autodesk.Revit.UI.Result.Succeeded;
-        }
-
-        public Result OnShutdown(UIControlledApplication application)
-        {
-            return Result.Succeeded;
-        }
-    }
-    [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual), Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
     class CatenaryDropperCommand : IExternalCommand
     {
         //高：取双腕臂最高连接件较高的一侧
