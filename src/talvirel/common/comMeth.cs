@@ -55,7 +55,6 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurve = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArray);
             nurbsCurve.Visible = false;
-            Reference nurbsCurveRef = nurbsCurve.GeometryCurve.Reference;
             Curve nurbsCurveCurve = nurbsCurve.GeometryCurve;
 
 
@@ -74,9 +73,8 @@ namespace talvirel.common
             Curve nurbsCurveCurveXy = nurbsCurveXy.GeometryCurve;
 
 
-            List<XYZ> xyzXyList = new List<XYZ>();
             List<XYZ> xyzList2 = new List<XYZ>();
-            XYZ ORGBNN = null;
+            XYZ startOffset = null;
             for (int i = 0; i < 101; i++)
             {
                 Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(0.01 * i, true);
@@ -87,9 +85,8 @@ namespace talvirel.common
                 {
                     // Only the offset at the start is kept. Every wave point below is shifted by
                     // this one fixed vector, not by the local offset.
-                    ORGBNN = point;
+                    startOffset = point;
                 }
-                xyzXyList.Add(point);
                 XYZ pointx = curveDeri.Origin.Add(point);
                 xyzList2.Add(pointx);
             }
@@ -101,28 +98,26 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurveXy2 = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArrayXy2);
             nurbsCurveXy2.Visible = false;
-            Curve nurbsCurveCurveXy2 = nurbsCurveXy2.GeometryCurve;
 
-            Curve curveHh = nurbsCurveXy.GeometryCurve;
             // Step length is bo/40 and the sine below has a period of 40 samples, so one full wave
             // spans exactly bo along the plan length. With bo = 6.562 ft the step is 0.164 ft, and
             // a 10 ft plan curve gives n = 61.
             double curvelength1 = bo / 40;
-            int n = Convert.ToInt32(curveHh.Length / curvelength1);
+            int n = Convert.ToInt32(nurbsCurveCurveXy.Length / curvelength1);
             // Turns the step into a normalized parameter increment. This assumes the parameter
             // runs evenly with plan length.
-            double curvep = ((double)curvelength1) / curveHh.Length;
+            double curvep = curvelength1 / nurbsCurveCurveXy.Length;
             List<XYZ> xyzYxisList = new List<XYZ>();
             for (int i = 0; i <= n; i++)
             {
-                double d = curvep * (double)i;
+                double d = curvep * i;
                 // Convert.ToInt32 rounds, so n·curvep can pass 1 by less than a step. Parameters
                 // above the curve end are dropped.
                 if (d > 1)
                 {
                     break;
                 }
-                Transform curveDeri = curveHh.ComputeDerivatives(d, true);
+                Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(d, true);
                 XYZ point = curveDeri.BasisX.CrossProduct(XYZ.BasisZ).Normalize();
                 // Sideways amplitude is kuandu/2. The value is 0 at i = 0, 20, 40 … and peaks at i
                 // = 10, 30 ….
@@ -132,7 +127,7 @@ namespace talvirel.common
                 // point. The plan shape and the height are therefore matched by parameter, not by
                 // true arc length.
                 Transform curveDerix3 = nurbsCurveCurve.ComputeDerivatives(curvep * i, true);
-                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + 2.866 * r).Add(ORGBNN);
+                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + 2.866 * r).Add(startOffset);
                 xyzYxisList.Add(point2);
             }
 
@@ -151,7 +146,7 @@ namespace talvirel.common
             // sweep starts and ends square to the path.
             XYZ basisX = nurbsCurveCurveZ.ComputeDerivatives(0, true).BasisX;
             XYZ basisX1 = nurbsCurveCurveZ.ComputeDerivatives(1, true).BasisX;
-            Form familyInstance = null;
+            Form sweptForm = null;
             var p1 = new Plane(basisX, nurbsCurveCurveZ.Evaluate(0, true));
             var p2 = new Plane(basisX1, nurbsCurveCurveZ.Evaluate(1, true));
             // A full-turn arc gives a closed circular profile of radius r.
@@ -168,19 +163,19 @@ namespace talvirel.common
             referenceArrayArray.Append(referenceArray2);
             ReferenceArray referenceArray = new ReferenceArray();
             referenceArray.Append(nurbsCurveRefZ);
-            // A failed sweep only shows a message. familyInstance stays null, no parameter is bound,
+            // A failed sweep only shows a message. sweptForm stays null, no parameter is bound,
             // and the method goes on to the save check.
             try
             {
-                familyInstance = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
+                sweptForm = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // The message says the fit conditions cannot be met.
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            if (familyInstance != null) BindParam(familyDoc, familyInstance);
+            if (sweptForm != null) BindParam(familyDoc, sweptForm);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
@@ -188,7 +183,7 @@ namespace talvirel.common
             // The commit must come before SaveAs, because a document cannot be saved while a
             // transaction is open.
             transaction.Commit();
-            if (familyInstance != null)
+            if (sweptForm != null)
             {
                 SaveAsOptions saveAsOptions = new SaveAsOptions();
                 // Overwrite lets a rerun with the same name replace the earlier file.
@@ -242,7 +237,6 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurve = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArray);
             nurbsCurve.Visible = false;
-            Reference nurbsCurveRef = nurbsCurve.GeometryCurve.Reference;
             Curve nurbsCurveCurve = nurbsCurve.GeometryCurve;
 
 
@@ -259,18 +253,16 @@ namespace talvirel.common
             Curve nurbsCurveCurveXy = nurbsCurveXy.GeometryCurve;
 
 
-            List<XYZ> xyzXyList = new List<XYZ>();
             List<XYZ> xyzList2 = new List<XYZ>();
-            XYZ ORGBNN = null;
+            XYZ startOffset = null;
             for (int i = 0; i < 101; i++)
             {
                 Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(0.01 * i, true);
                 XYZ point = curveDeri.BasisX.CrossProduct(XYZ.BasisZ).Normalize().Multiply(offsetXyz.X).Add(XYZ.BasisZ.Multiply(offsetXyz.Y));
                 if (i == 0)
                 {
-                    ORGBNN = point;
+                    startOffset = point;
                 }
-                xyzXyList.Add(point);
                 XYZ pointx = curveDeri.Origin.Add(point);
                 xyzList2.Add(pointx);
             }
@@ -282,28 +274,26 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurveXy2 = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArrayXy2);
             nurbsCurveXy2.Visible = false;
-            Curve nurbsCurveCurveXy2 = nurbsCurveXy2.GeometryCurve;
 
-            Curve curveHh = nurbsCurveXy.GeometryCurve;
             double curvelength1 = bo / 40;
-            int n = Convert.ToInt32(curveHh.Length / curvelength1);
-            double curvep = ((double)curvelength1) / curveHh.Length;
+            int n = Convert.ToInt32(nurbsCurveCurveXy.Length / curvelength1);
+            double curvep = curvelength1 / nurbsCurveCurveXy.Length;
             List<XYZ> xyzYxisList = new List<XYZ>();
             for (int i = 0; i <= n; i++)
             {
-                double d = curvep * (double)i;
+                double d = curvep * i;
                 if (d > 1)
                 {
                     break;
                 }
-                Transform curveDeri = curveHh.ComputeDerivatives(d, true);
+                Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(d, true);
                 XYZ point = curveDeri.BasisX.CrossProduct(XYZ.BasisZ).Normalize();
                 // Adding r moves the whole wave one cable radius further along the positive side
                 // normal.
                 double curveHH = Math.Sin(Math.PI * i / 20) * kuandu / 2+r;
                 XYZ pointZ = curveDeri.Origin.Add(point.Multiply(curveHH));
                 Transform curveDerix3 = nurbsCurveCurve.ComputeDerivatives(curvep * i, true);
-                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + r).Add(ORGBNN);
+                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + r).Add(startOffset);
                 xyzYxisList.Add(point2);
             }
 
@@ -320,7 +310,7 @@ namespace talvirel.common
 
             XYZ basisX = nurbsCurveCurveZ.ComputeDerivatives(0, true).BasisX;
             XYZ basisX1 = nurbsCurveCurveZ.ComputeDerivatives(1, true).BasisX;
-            Form familyInstance = null;
+            Form sweptForm = null;
             var p1 = new Plane(basisX, nurbsCurveCurveZ.Evaluate(0, true));
             var p2 = new Plane(basisX1, nurbsCurveCurveZ.Evaluate(1, true));
             var arc1 = Arc.Create(p1, r, 0, 2 * Math.PI);
@@ -338,20 +328,20 @@ namespace talvirel.common
             referenceArray.Append(nurbsCurveRefZ);
             try
             {
-                familyInstance = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
+                sweptForm = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            if (familyInstance != null) BindParam(familyDoc, familyInstance);
+            if (sweptForm != null) BindParam(familyDoc, sweptForm);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
             }
             transaction.Commit();
-            if (familyInstance != null)
+            if (sweptForm != null)
             {
                 SaveAsOptions saveAsOptions = new SaveAsOptions();
                 saveAsOptions.OverwriteExistingFile = true;
@@ -402,7 +392,6 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurve = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArray);
             nurbsCurve.Visible = false;
-            Reference nurbsCurveRef = nurbsCurve.GeometryCurve.Reference;
             Curve nurbsCurveCurve = nurbsCurve.GeometryCurve;
 
 
@@ -419,18 +408,16 @@ namespace talvirel.common
             Curve nurbsCurveCurveXy = nurbsCurveXy.GeometryCurve;
 
 
-            List<XYZ> xyzXyList = new List<XYZ>();
             List<XYZ> xyzList2 = new List<XYZ>();
-            XYZ ORGBNN = null;
+            XYZ startOffset = null;
             for (int i = 0; i < 101; i++)
             {
                 Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(0.01 * i, true);
                 XYZ point = curveDeri.BasisX.CrossProduct(XYZ.BasisZ).Normalize().Multiply(offsetXyz.X).Add(XYZ.BasisZ.Multiply(offsetXyz.Y));
                 if (i == 0)
                 {
-                    ORGBNN = point;
+                    startOffset = point;
                 }
-                xyzXyList.Add(point);
                 XYZ pointx = curveDeri.Origin.Add(point);
                 xyzList2.Add(pointx);
             }
@@ -442,28 +429,26 @@ namespace talvirel.common
             }
             CurveByPoints nurbsCurveXy2 = familyDoc.FamilyCreate.NewCurveByPoints(referencePointArrayXy2);
             nurbsCurveXy2.Visible = false;
-            Curve nurbsCurveCurveXy2 = nurbsCurveXy2.GeometryCurve;
 
-            Curve curveHh = nurbsCurveXy.GeometryCurve;
             double curvelength1 = bo / 40;
-            int n = Convert.ToInt32(curveHh.Length / curvelength1);
-            double curvep = ((double)curvelength1) / curveHh.Length;
+            int n = Convert.ToInt32(nurbsCurveCurveXy.Length / curvelength1);
+            double curvep = curvelength1 / nurbsCurveCurveXy.Length;
             List<XYZ> xyzYxisList = new List<XYZ>();
             for (int i = 0; i <= n; i++)
             {
-                double d = curvep * (double)i;
+                double d = curvep * i;
                 if (d > 1)
                 {
                     break;
                 }
-                Transform curveDeri = curveHh.ComputeDerivatives(d, true);
+                Transform curveDeri = nurbsCurveCurveXy.ComputeDerivatives(d, true);
                 XYZ point = curveDeri.BasisX.CrossProduct(XYZ.BasisZ).Normalize();
                 // Subtracting r shifts the wave one radius toward the negative side normal,
                 // mirroring the "1" variant.
                 double curveHH = Math.Sin(Math.PI * i / 20) * kuandu / 2 - r;
                 XYZ pointZ = curveDeri.Origin.Add(point.Multiply(curveHH));
                 Transform curveDerix3 = nurbsCurveCurve.ComputeDerivatives(curvep * i, true);
-                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + r).Add(ORGBNN);
+                XYZ point2 = new XYZ(pointZ.X, pointZ.Y, curveDerix3.Origin.Z + r).Add(startOffset);
                 xyzYxisList.Add(point2);
             }
 
@@ -480,7 +465,7 @@ namespace talvirel.common
 
             XYZ basisX = nurbsCurveCurveZ.ComputeDerivatives(0, true).BasisX;
             XYZ basisX1 = nurbsCurveCurveZ.ComputeDerivatives(1, true).BasisX;
-            Form familyInstance = null;
+            Form sweptForm = null;
             var p1 = new Plane(basisX, nurbsCurveCurveZ.Evaluate(0, true));
             var p2 = new Plane(basisX1, nurbsCurveCurveZ.Evaluate(1, true));
             var arc1 = Arc.Create(p1, r, 0, 2 * Math.PI);
@@ -498,20 +483,20 @@ namespace talvirel.common
             referenceArray.Append(nurbsCurveRefZ);
             try
             {
-                familyInstance = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
+                sweptForm = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            if (familyInstance != null) BindParam(familyDoc, familyInstance);
+            if (sweptForm != null) BindParam(familyDoc, sweptForm);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
             }
             transaction.Commit();
-            if (familyInstance != null)
+            if (sweptForm != null)
             {
                 SaveAsOptions saveAsOptions = new SaveAsOptions();
                 saveAsOptions.OverwriteExistingFile = true;
@@ -546,7 +531,6 @@ namespace talvirel.common
             Transaction transaction = new Transaction(familyDoc,"Model"+ Guid.NewGuid().ToString().Substring(0,10));
             transaction.Start();
             ReferencePointArray referencePointArray = new ReferencePointArray();
-            List<XYZ> xyzList2 = new List<XYZ>();
             // The input points go into the curve as they are, so they are expected in feet.
             for (int i = 0; i < xyzList.Count; i++)
             {
@@ -562,7 +546,7 @@ namespace talvirel.common
 
             XYZ basisX = curveCurve.ComputeDerivatives(0, true).BasisX;
             XYZ basisX1 = curveCurve.ComputeDerivatives(1, true).BasisX;
-            Form familyInstance = null;
+            Form sweptForm = null;
             var p1 = new Plane(basisX, curveCurve.Evaluate(0, true));
             var p2 = new Plane(basisX1, curveCurve.Evaluate(1, true));
             var arc1 = Arc.Create(p1, r, 0, 2 * Math.PI);
@@ -580,20 +564,20 @@ namespace talvirel.common
             referenceArray.Append(refere);
             try
             {
-                familyInstance = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
+                sweptForm = familyDoc.FamilyCreate.NewSweptBlendForm(true, referenceArray, referenceArrayArray);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 TaskDialog.Show("温馨提示", "无法满足拟合条件");
             }
 
-            if (familyInstance != null) BindParam(familyDoc, familyInstance);
+            if (sweptForm != null) BindParam(familyDoc, sweptForm);
             if (!Directory.Exists("D:\\LNRfaFolder\\"))
             {
                 Directory.CreateDirectory("D:\\LNRfaFolder\\");
             }
             transaction.Commit();
-            if (familyInstance != null)
+            if (sweptForm != null)
             {
                 SaveAsOptions saveAsOptions = new SaveAsOptions();
                 saveAsOptions.OverwriteExistingFile = true;
@@ -628,7 +612,7 @@ namespace talvirel.common
             }
             // The parameter is named for the cable material and is an instance parameter (last
             // argument true).
-            var ex = familyManager.AddParameter("线缆材质", BuiltInParameterGroup.PG_ADSK_MODEL_PROPERTIES, ParameterType.Material, true);
+            var familyParam = familyManager.AddParameter("线缆材质", BuiltInParameterGroup.PG_ADSK_MODEL_PROPERTIES, ParameterType.Material, true);
             var material = myForm.get_Parameter(BuiltInParameter.MATERIAL_ID_PARAM);
             // Takes whichever material the collector lists first. No particular material is
             // chosen.
@@ -638,12 +622,12 @@ namespace talvirel.common
 
             // When the family holds no material, the parameter stays unset and unassociated.
             if (mid == null) return;
-            familyManager.Set(ex, mid);
+            familyManager.Set(familyParam, mid);
             // The association is made only when Revit reports that the element parameter can be
             // linked.
             if (familyManager.CanElementParameterBeAssociated(material))
             {
-                familyManager.AssociateElementParameterToFamilyParameter(material, ex);
+                familyManager.AssociateElementParameterToFamilyParameter(material, familyParam);
             }
         }
         /// <summary>
