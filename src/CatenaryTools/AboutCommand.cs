@@ -10,7 +10,6 @@ namespace CatenaryTools
     {
         public Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
-            Autodesk.Revit.DB.Document doc = commandData.Application.ActiveUIDocument.Document;
             try
             {
                 TaskDialog.Show("温馨提示", "作者:dorvedor\n" +

@@ -174,7 +174,7 @@ namespace CatenaryTools
                             // the host face for the vertical droppers.
                             if (fArray.Size == 5)
                             {
-                                Face objFace = fArray[3] as Face;
+                                Face objFace = fArray[3];
                                 if (objFace != null)
                                 {
                                     FamilySymbol diaoSymbol = GetFamilySymbolByName(doc, "整体吊弦");

@@ -122,12 +122,12 @@ namespace CatenaryTools
             XYZ xzpx1 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, (aConnectorBottom.Origin.Z + spline.Distance(points[0]) - 640 / 304.8));
             // Point 9000 mm from the a end, raised onto the spline; the second inclined wire runs
             // to it.
-            XYZ nnn = execTPoint(tempLine, 9000);
-            XYZ xzpx2 = new XYZ(nnn.X, nnn.Y, (nnn.Z + spline.Distance(nnn)));
+            XYZ xyz9 = execTPoint(tempLine, 9000);
+            XYZ xzpx2 = new XYZ(xyz9.X, xyz9.Y, (xyz9.Z + spline.Distance(xyz9)));
             // Entries marked false are two-point inclined wires; their length is the straight
             // distance in millimetres.
-            xyzDiaoList.Add(new Dropper(i0px, xzpx1, (((Line)Line.CreateBound(i0px, xzpx1)).Length) * 304.8, false));
-            xyzDiaoList.Add(new Dropper(i0px, xzpx2, (((Line)Line.CreateBound(i0px, xzpx2)).Length) * 304.8, false));
+            xyzDiaoList.Add(new Dropper(i0px, xzpx1, Line.CreateBound(i0px, xzpx1).Length * 304.8, false));
+            xyzDiaoList.Add(new Dropper(i0px, xzpx2, Line.CreateBound(i0px, xzpx2).Length * 304.8, false));
             //最后面一条
             XYZ i0px2 = new XYZ(points[6].X, points[6].Y, (points[6].Z + spline.Distance(points[6]) - 640 / 304.8));
             xyzDiaoList.Add(new Dropper(i0px2, points[6], spline.Distance(points[6]) * 304.8 - 640, true));
@@ -174,9 +174,9 @@ namespace CatenaryTools
             var refPt2 = doc.GetElement(pointIds[0]) as ReferencePoint;
             var refPt3 = doc.GetElement(pointIds[1]) as ReferencePoint;
             var refPt4 = doc.GetElement(pointIds[2]) as ReferencePoint;
-            refPt2.Position = new XYZ(aConnectorTop.Origin.X, aConnectorTop.Origin.Y, aConnectorTop.Origin.Z);
-            refPt3.Position = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z);
-            refPt4.Position = new XYZ(bConnectorTop.Origin.X, bConnectorTop.Origin.Y, bConnectorTop.Origin.Z);
+            refPt2.Position = aConnectorTop.Origin;
+            refPt3.Position = aConnectorBottom.Origin;
+            refPt4.Position = bConnectorTop.Origin;
             return adaptiveComponentInstance;
         }
         /// <summary>
@@ -236,8 +236,8 @@ namespace CatenaryTools
                                             var refPt2 = doc.GetElement(pointId2[0]) as ReferencePoint;
                                             var refPt3 = doc.GetElement(pointId2[1]) as ReferencePoint;
 
-                                            refPt2.Position = new XYZ(diaoList[i].BottomXyz.X, diaoList[i].BottomXyz.Y, diaoList[i].BottomXyz.Z);
-                                            refPt3.Position = new XYZ(diaoList[i].TopXyz.X, diaoList[i].TopXyz.Y, diaoList[i].TopXyz.Z);
+                                            refPt2.Position = diaoList[i].BottomXyz;
+                                            refPt3.Position = diaoList[i].TopXyz;
                                         }
                                     }
 
@@ -268,9 +268,9 @@ namespace CatenaryTools
             var refPt2 = doc.GetElement(pointIds[0]) as ReferencePoint;
             var refPt3 = doc.GetElement(pointIds[1]) as ReferencePoint;
             var refPt4 = doc.GetElement(pointIds[2]) as ReferencePoint;
-            refPt2.Position = new XYZ(aConnectorTop.Origin.X, aConnectorTop.Origin.Y, aConnectorTop.Origin.Z);
+            refPt2.Position = aConnectorTop.Origin;
             refPt3.Position = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2);
-            refPt4.Position = new XYZ(bConnectorTop.Origin.X, bConnectorTop.Origin.Y, bConnectorTop.Origin.Z);
+            refPt4.Position = bConnectorTop.Origin;
         }
         public void creatJCX(Document doc, Connector aConnectorBottom, Connector bConnectorBottom)
         {
@@ -282,8 +282,8 @@ namespace CatenaryTools
             var refPt2 = doc.GetElement(pointIds[0]) as ReferencePoint;
             var refPt3 = doc.GetElement(pointIds[1]) as ReferencePoint;
   
-            refPt2.Position = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z);
-            refPt3.Position = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z);
+            refPt2.Position = aConnectorBottom.Origin;
+            refPt3.Position = bConnectorBottom.Origin;
         }
 
         /// <summary>

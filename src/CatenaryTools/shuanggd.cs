@@ -29,17 +29,17 @@ namespace CatenaryTools
                 Reference g1 = uidoc.Selection.PickObject(ObjectType.Face, "请选择双腕臂1");
                 Reference g2 = uidoc.Selection.PickObject(ObjectType.Face, "请选择双腕臂2");
 
-                FamilyInstance fiaini1 = doc.GetElement(g1) as FamilyInstance;
-                FamilyInstance fiaini2 = doc.GetElement(g2) as FamilyInstance;
+                FamilyInstance fi1 = doc.GetElement(g1) as FamilyInstance;
+                FamilyInstance fi2 = doc.GetElement(g2) as FamilyInstance;
 
-                ConnectorSet connectorSet1 = GetConnectorSet(fiaini1);
-                ConnectorSet connectorSet2 = GetConnectorSet(fiaini2);
+                ConnectorSet connectorSet1 = GetConnectorSet(fi1);
+                ConnectorSet connectorSet2 = GetConnectorSet(fi2);
 
                 List<Connector> ca1 = GetConnectors(connectorSet1);
                 List<Connector> ca2 = GetConnectors(connectorSet2);
 
-                LocationPoint lp1 = fiaini1.Location as LocationPoint;
-                LocationPoint lp2 = fiaini2.Location as LocationPoint;
+                LocationPoint lp1 = fi1.Location as LocationPoint;
+                LocationPoint lp2 = fi2.Location as LocationPoint;
 
                 List<Connector> ca3 = new List<Connector>();
                 List<Connector> ca4 = new List<Connector>();
@@ -387,7 +387,7 @@ namespace CatenaryTools
                                             // contact-wire point with a Z reference direction.
                                             // Their L parameter takes the computed length in
                                             // millimetres, converted to internal units.
-                                            FamilyInstance fi = doc.Create.NewFamilyInstance(Face, diaoList[i].BottomXyz, XYZ.BasisZ, fsZT) as FamilyInstance;
+                                            FamilyInstance fi = doc.Create.NewFamilyInstance(Face, diaoList[i].BottomXyz, XYZ.BasisZ, fsZT);
                                             Parameter lj = fi.LookupParameter("L");
                                             double ds = UnitUtils.ConvertToInternalUnits((diaoList[i].length), DisplayUnitType.DUT_MILLIMETERS);
                                             lj.Set(ds);

@@ -175,8 +175,8 @@ namespace CatenaryTools
 			XYZ vTD2 = execTPoint1(tempLine3, (tempLine3.Length - tempL11.Length) * 304.8);
 			aaList1.Add(vTD1);
 			// The stretch between vTD1 and vTD2 is split into 6 equal intervals, giving 7 points
-			// at indices 0 to 6. Index 0 is vTD1 and index 6 is vTD2, which lines 176 and 183 rely
-			// on.
+			// at indices 0 to 6. Index 0 is vTD1 and index 6 is vTD2, which the end droppers below
+			// rely on.
 			XYZ xYZ1 = (vTD2 - vTD1) / 6.0;
 			for (int g = 1; g <= 5; g++)
 			{
@@ -186,10 +186,10 @@ namespace CatenaryTools
 			aaList1.Add(vTD2);
             List<XYZ> conlsi = new List<XYZ>();
             conlsi.Add(aConnectorTop.Origin);
-            // The catenary's mid control point sits 1.6404 ft (500 mm) below the midpoint of the
+            // The catenary's mid control point sits 500 mm below the midpoint of the
             // two top connectors. This must stay equal to the sag used in creatCLS, or dropper
             // lengths will not reach the drawn support cable.
-            XYZ xYZ6 = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 1.6404199475065617);
+            XYZ xYZ6 = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 500 / 304.8);
             conlsi.Add(xYZ6);
             conlsi.Add(bConnectorTop.Origin);
             HermiteSpline hermiteSpline = HermiteSpline.Create(conlsi, false);
@@ -204,21 +204,21 @@ namespace CatenaryTools
                 diaoUList.Add(new Dropper(xYZ7, aaList1[h], num * 304.8,true));
 				
             }
-            // 2.0998 ft is 640 mm. It matches the 640 mm subtracted from the length on the next
+            // The top is lowered by the same 640 mm that is subtracted from the length on the next
             // line, so the top point and the L parameter stay consistent.
-            XYZ xYZ3 = new XYZ(aaList1[0].X, aaList1[0].Y, aaList1[0].Z + hermiteSpline.Distance(aaList1[0]) - 2.099737532808399);
+            XYZ xYZ3 = new XYZ(aaList1[0].X, aaList1[0].Y, aaList1[0].Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
             diaoUList.Add(new Dropper(xYZ3, aaList1[0], hermiteSpline.Distance(aaList1[0]) * 304.8 - 640.0, true));
             // The inclined dropper runs from the shortened end dropper's top to a point above the
             // a-end contact connector, at the same height offset.
-            XYZ xYZ4 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[0]) - 2.099737532808399);
+            XYZ xYZ4 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
             // The second inclined dropper lands on the support cable 9000 mm from the a-end.
             XYZ xYZ5 = execTPoint(tempLine3, 9000.0);
             XYZ item3 = new XYZ(xYZ5.X, xYZ5.Y, xYZ5.Z + hermiteSpline.Distance(xYZ5));
             diaoUList.Add(new Dropper(xYZ3, xYZ4, Line.CreateBound(xYZ3, xYZ4).Length * 304.8,false));
             diaoUList.Add(new Dropper(xYZ3, item3, Line.CreateBound(xYZ3, item3).Length * 304.8, false));
-            XYZ xYZ9 = new XYZ(aaList1[6].X, aaList1[6].Y, aaList1[6].Z + hermiteSpline.Distance(aaList1[6]) - 2.099737532808399);
+            XYZ xYZ9 = new XYZ(aaList1[6].X, aaList1[6].Y, aaList1[6].Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
             diaoUList.Add(new Dropper(xYZ9, aaList1[6], hermiteSpline.Distance(aaList1[6]) * 304.8 - 640.0, true));
-            XYZ xYZ10 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[6]) - 2.099737532808399);
+            XYZ xYZ10 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
 			// This mirrors the 9000 mm point from the b-end. On a span shorter than 9000 mm, the
 			// distance becomes negative.
 			XYZ vTD11 = execTPoint(tempLine3, tempLine3.Length * 304.8 - 9000.0);
@@ -283,8 +283,8 @@ namespace CatenaryTools
 
                     if (geometryInstance != null)
                     {
-                        GeometryElement symbolGeometry3 = geometryInstance.SymbolGeometry;
-                        foreach (GeometryObject item2 in symbolGeometry3)
+                        GeometryElement symbolGeometry = geometryInstance.SymbolGeometry;
+                        foreach (GeometryObject item2 in symbolGeometry)
                         {
                             // The type name is compared as a string, so only objects whose exact
                             // type is Solid pass, not subclasses.
@@ -359,13 +359,13 @@ namespace CatenaryTools
 		{
 			FamilySymbol familySymbol = GetFamilySymbolByName(doc, "承力索");
 			familySymbol.Activate();
-			FamilyInstance doc2 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
-			List<ElementId> list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(doc2).ToList();
+			FamilyInstance instance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
+			List<ElementId> list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(instance).ToList();
 			ReferencePoint referencePoint = doc.GetElement(list[0]) as ReferencePoint;
 			ReferencePoint referencePoint2 = doc.GetElement(list[1]) as ReferencePoint;
 			ReferencePoint referencePoint3 = doc.GetElement(list[2]) as ReferencePoint;
 			referencePoint.Position = aConnectorTop.Origin;
-			referencePoint2.Position = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 1.6404199475065617);
+			referencePoint2.Position = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 500 / 304.8);
 			referencePoint3.Position = bConnectorTop.Origin;
 		}
 
@@ -374,8 +374,8 @@ namespace CatenaryTools
 		{
 			FamilySymbol familySymbol = GetFamilySymbolByName(doc, "接触网线");
 			familySymbol.Activate();
-			FamilyInstance doc2 = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
-			List<ElementId>  list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(doc2).ToList();
+			FamilyInstance instance = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, familySymbol);
+			List<ElementId>  list = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(instance).ToList();
 			ReferencePoint referencePoint = doc.GetElement(list[0]) as ReferencePoint;
 			ReferencePoint referencePoint2 = doc.GetElement(list[1]) as ReferencePoint;
 			referencePoint.Position = aConnectorBottom.Origin;
@@ -385,11 +385,11 @@ namespace CatenaryTools
 		public static FamilySymbol GetFamilySymbolByName(Document doc, string name)
 		{
 			FamilySymbol result = null;
-			FilteredElementCollector val = new FilteredElementCollector(doc);
-			val.OfClass(typeof(FamilySymbol));
+			FilteredElementCollector collector = new FilteredElementCollector(doc);
+			collector.OfClass(typeof(FamilySymbol));
 			// The name filter is repeated in the loop. If several symbols share the name, the last
 			// one wins, and the result is null when none match.
-			List<FamilySymbol> list = ((IEnumerable<Element>)val).Where((Element co) => co.Name == name).Select((Element co) => co as FamilySymbol).ToList();
+			List<FamilySymbol> list = collector.Where(co => co.Name == name).Select(co => co as FamilySymbol).ToList();
 			for (int i = 0; i < list.Count; i++)
 			{
 				if (list[i].Name == name)
@@ -449,16 +449,16 @@ namespace CatenaryTools
 		public static List<Connector> GetConnectors(ConnectorSet connectorSet)
 		{
 			ConnectorSetIterator connectorSetIterator = connectorSet.ForwardIterator();
-			List<Connector> list3 = new List<Connector>();
+			List<Connector> connectors = new List<Connector>();
 			while (connectorSetIterator.MoveNext())
 			{
 				Connector connector = connectorSetIterator.Current as Connector;
 				if (connector != null)
 				{
-					list3.Add(connector);
+					connectors.Add(connector);
 				}
 			}
-			return list3;
+			return connectors;
 		}
 
 		public Result OnShutdown(UIControlledApplication application)

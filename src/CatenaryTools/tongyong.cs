@@ -138,20 +138,20 @@ namespace CatenaryTools
             // Index 0 and index 6 are the two end droppers, and indices 1 to 5 are the evenly
             // spaced inner ones. Later code indexes xyzList[6] directly, so the step count and
             // that index must change together.
-            XYZ oneHead = (temp1.Subtract(temp)) / 6;
+            XYZ step = (temp1.Subtract(temp)) / 6;
             for (int i = 1; i <= 5; i++)
             {
-                XYZ temp3 = temp.Add(oneHead.Multiply(i * 1.0));
+                XYZ temp3 = temp.Add(step.Multiply(i));
                 xyzList.Add(temp3);
             }
             xyzList.Add(temp1);
-            List<XYZ> heroN = new List<XYZ>();
-            heroN.Add(aConnectorTop.Origin);
-            // The middle control point is the chord midpoint lowered by 1.6404 ft (500 mm). This
+            List<XYZ> splinePoints = new List<XYZ>();
+            splinePoints.Add(aConnectorTop.Origin);
+            // The middle control point is the chord midpoint lowered by 500 mm. This
             // gives the spline its sag.
-            heroN.Add(new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 1.640419947506562));
-            heroN.Add(bConnectorTop.Origin);
-            HermiteSpline hermiteSpline = HermiteSpline.Create(heroN, false);
+            splinePoints.Add(new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 500 / 304.8));
+            splinePoints.Add(bConnectorTop.Origin);
+            HermiteSpline hermiteSpline = HermiteSpline.Create(splinePoints, false);
 
 
 
@@ -163,18 +163,17 @@ namespace CatenaryTools
                 // The distance from the spline to the point on the lower line is used directly as
                 // the vertical dropper height.
                 double z = hermiteSpline.Distance(xyzList[i]);
-                //2.099737532808399这个是长度是640对应的
                 XYZ topXyz = new XYZ(xyzList[i].X, xyzList[i].Y, xyzList[i].Z + z);
                 diaoList.Add(new Dropper(topXyz, xyzList[i], z * 304.8, true));
             }
 
-            // Both end droppers are shortened by 2.0997 ft. The same amount is subtracted in
-            // millimetres (640) from the recorded length, so the geometry and the length stay
+            // Both end droppers are shortened by 640 mm. The same amount is subtracted in
+            // millimetres from the recorded length, so the geometry and the length stay
             // consistent.
-            XYZ zTop = new XYZ(xyzList[0].X, xyzList[0].Y, xyzList[0].Z + hermiteSpline.Distance(xyzList[0]) - 2.099737532808399);
+            XYZ zTop = new XYZ(xyzList[0].X, xyzList[0].Y, xyzList[0].Z + hermiteSpline.Distance(xyzList[0]) - 640 / 304.8);
             diaoList.Add(new Dropper(zTop, xyzList[0], hermiteSpline.Distance(xyzList[0]) * 304.8 - 640, true));
 
-            XYZ aTopXyz = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(xyzList[0]) - 2.099737532808399);
+            XYZ aTopXyz = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(xyzList[0]) - 640 / 304.8);
             XYZ aBottomXyz = execTPoint(tempLine, 9000);
             XYZ aTopXyz1 = new XYZ(aBottomXyz.X, aBottomXyz.Y, aBottomXyz.Z + hermiteSpline.Distance(aBottomXyz));
             // The two non-vertical (isDiao false) droppers at each end share the shortened top
@@ -185,13 +184,13 @@ namespace CatenaryTools
 
 
 
-            XYZ zBottom = new XYZ(xyzList[6].X, xyzList[6].Y, xyzList[6].Z + hermiteSpline.Distance(xyzList[6]) - 2.099737532808399);
+            XYZ zBottom = new XYZ(xyzList[6].X, xyzList[6].Y, xyzList[6].Z + hermiteSpline.Distance(xyzList[6]) - 640 / 304.8);
             diaoList.Add(new Dropper(zBottom, xyzList[6], hermiteSpline.Distance(xyzList[6]) * 304.8 - 640, true));
 
-            XYZ bTopXyz = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(xyzList[6]) - 2.099737532808399);
+            XYZ bTopXyz = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(xyzList[6]) - 640 / 304.8);
             // This mirrors the 9000 mm point, measured back from the far end.
-            XYZ tempLine22 = execTPoint(tempLine, tempLine.Length * 304.8 - 9000);
-            XYZ bBottomXyz = new XYZ(tempLine22.X, tempLine22.Y, tempLine22.Z + hermiteSpline.Distance(tempLine22));
+            XYZ endXyz9 = execTPoint(tempLine, tempLine.Length * 304.8 - 9000);
+            XYZ bBottomXyz = new XYZ(endXyz9.X, endXyz9.Y, endXyz9.Z + hermiteSpline.Distance(endXyz9));
             diaoList.Add(new Dropper(zBottom, bTopXyz, Line.CreateBound(zBottom, bTopXyz).Length * 304.8, false));
             diaoList.Add(new Dropper(zBottom, bBottomXyz, Line.CreateBound(zBottom, bBottomXyz).Length * 304.8, false));
             return diaoList;
@@ -366,7 +365,7 @@ namespace CatenaryTools
                 }
 
             }
-            return tempFamSymbol; ;
+            return tempFamSymbol;
         }
 
 

@@ -32,10 +32,10 @@ namespace CatenaryTools
             {
 
                 ///请求用户输入获得实例
-                Reference pickobj9 = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "请选择双腕臂");
+                Reference pickobj0 = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "请选择双腕臂");
                 Reference pickobj1 = uiDoc.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "请选择单腕臂");
 
-                FamilyInstance temp1 = doc.GetElement(pickobj9) as FamilyInstance;
+                FamilyInstance temp1 = doc.GetElement(pickobj0) as FamilyInstance;
                 FamilyInstance temp2 = doc.GetElement(pickobj1) as FamilyInstance;
 
                 ConnectorSet at1 = GetConnectorSet(temp1);
@@ -265,19 +265,19 @@ namespace CatenaryTools
                                 Autodesk.Revit.DB.Face refFace = faces[3];
                                 if (refFace != null)
                                 {
-                                    FamilySymbol diaoGirder = GetFamilySymbolByName(doc, "整体吊弦");
-                                    FamilySymbol diaoSLahladour = GetFamilySymbolByName(doc, "斜拉吊弦");
+                                    FamilySymbol diaoZT = GetFamilySymbolByName(doc, "整体吊弦");
+                                    FamilySymbol diaoXL = GetFamilySymbolByName(doc, "斜拉吊弦");
                                     // A symbol must be active before instances of it can be
                                     // placed.
-                                    diaoGirder.Activate();
-                                    diaoSLahladour.Activate();
+                                    diaoZT.Activate();
+                                    diaoXL.Activate();
                                     for (int i = 0; i < diaoList.Count; i++)
                                     {
                                         if (diaoList[i].isDiao)
                                         {
                                             // Each dropper is hosted on the face at its contact
                                             // wire point, with BasisZ as the reference direction.
-                                            FamilyInstance dFamily = doc.Create.NewFamilyInstance(refFace, diaoList[i].BottomXyz, XYZ.BasisZ, diaoGirder);
+                                            FamilyInstance dFamily = doc.Create.NewFamilyInstance(refFace, diaoList[i].BottomXyz, XYZ.BasisZ, diaoZT);
                                             Parameter p = dFamily.LookupParameter("L");
                                             // Dropper.length holds mm, so it is converted back to
                                             // internal feet for the "L" parameter.
@@ -289,10 +289,10 @@ namespace CatenaryTools
                                             // The inclined dropper family needs two placement
                                             // points: the bottom goes on the contact wire and the
                                             // top on the messenger wire.
-                                            FamilyInstance dFamily = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, diaoSLahladour);
-                                            List<ElementId> diaoLaoPointnt = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(dFamily).ToList();
-                                            ReferencePoint rp1 = doc.GetElement(diaoLaoPointnt[0]) as ReferencePoint;
-                                            ReferencePoint rp2 = doc.GetElement(diaoLaoPointnt[1]) as ReferencePoint;
+                                            FamilyInstance dFamily = AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, diaoXL);
+                                            List<ElementId> diaoXLPoints = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(dFamily).ToList();
+                                            ReferencePoint rp1 = doc.GetElement(diaoXLPoints[0]) as ReferencePoint;
+                                            ReferencePoint rp2 = doc.GetElement(diaoXLPoints[1]) as ReferencePoint;
                                             rp1.Position = diaoList[i].BottomXyz;
                                             rp2.Position = diaoList[i].TopXyz;
                                         }

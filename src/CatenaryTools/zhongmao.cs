@@ -93,9 +93,9 @@ namespace CatenaryTools
 
             List<XYZ> xyzs1 =new List<XYZ>();
             xyzs1.Add(aConnectorTop.Origin);
-            // The mid point sits halfway between the top connectors and is lowered by 1640.42 ×
-            // 0.001 ft, which is 500 mm. This gives the top spline its sag.
-            xyzs1.Add(new XYZ((aConnectorTop.Origin.X+bConnectorTop.Origin.X)/2, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y)/2,(((aConnectorTop.Origin.Z + bConnectorTop.Origin.Z)/2 )-1640.41994750656*0.001)));
+            // The mid point sits halfway between the top connectors and is lowered by 500 mm.
+            // This gives the top spline its sag.
+            xyzs1.Add(new XYZ((aConnectorTop.Origin.X+bConnectorTop.Origin.X)/2, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y)/2,(((aConnectorTop.Origin.Z + bConnectorTop.Origin.Z)/2 )-500 / 304.8)));
             xyzs1.Add(bConnectorTop.Origin);
            // HermiteSpline.Create with false builds an open curve through the three top points.
            // Each dropper length is the distance from a bottom point to this spline.
@@ -107,15 +107,15 @@ namespace CatenaryTools
             {
                 // spline.Distance returns feet. The top point is raised by that much, and the
                 // length is stored in mm (×304.8).
-                double lenth = spline.Distance(xyzs[i]);
-                XYZ xyz = new XYZ(xyzs[i].X,xyzs[i].Y,xyzs[i].Z+lenth);
-                ddlist.Add(new Dropper(xyz, xyzs[i], lenth*304.8, true));
+                double length = spline.Distance(xyzs[i]);
+                XYZ xyz = new XYZ(xyzs[i].X,xyzs[i].Y,xyzs[i].Z+length);
+                ddlist.Add(new Dropper(xyz, xyzs[i], length*304.8, true));
             }
-            // 2099.74 × 0.001 ft equals 640 mm, matching the −640 subtracted from the mm length on
+            // The top is lowered 640 mm, matching the −640 subtracted from the mm length on
             // the next line. The end dropper therefore stops 640 mm below the spline.
-            XYZ z1 = new XYZ(xyzs[0].X, xyzs[0].Y, xyzs[0].Z + spline.Distance(xyzs[0])-2099.73753280839*0.001);
+            XYZ z1 = new XYZ(xyzs[0].X, xyzs[0].Y, xyzs[0].Z + spline.Distance(xyzs[0])-640 / 304.8);
             ddlist.Add(new Dropper(z1,xyzs[0],spline.Distance(xyzs[0])*304.8-640, true));
-            XYZ top_z1 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + spline.Distance(xyzs[0]) - 2099.73753280839 * 0.001);
+            XYZ top_z1 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + spline.Distance(xyzs[0]) - 640 / 304.8);
             XYZ z1xyz = execTPoint(line, 9000);
             XYZ z1xyz1 = new XYZ(z1xyz.X, z1xyz.Y, z1xyz.Z+ spline.Distance(z1xyz));
             // The two entries marked false are inclined links. They run from the shortened end
@@ -124,9 +124,9 @@ namespace CatenaryTools
             ddlist.Add(new Dropper(z1, top_z1, Line.CreateBound(z1, top_z1).Length*304.8, false));
             ddlist.Add(new Dropper(z1, z1xyz1, Line.CreateBound(z1, z1xyz1).Length * 304.8, false));
 
-            XYZ z2 = new XYZ(xyzs[6].X, xyzs[6].Y, xyzs[6].Z + spline.Distance(xyzs[6]) - 2099.73753280839 * 0.001);
+            XYZ z2 = new XYZ(xyzs[6].X, xyzs[6].Y, xyzs[6].Z + spline.Distance(xyzs[6]) - 640 / 304.8);
             ddlist.Add(new Dropper(z2, xyzs[6], spline.Distance(xyzs[6]) * 304.8 - 640, true));
-            XYZ top_z2 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + spline.Distance(xyzs[6]) - 2099.73753280839 * 0.001);
+            XYZ top_z2 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + spline.Distance(xyzs[6]) - 640 / 304.8);
             // Mirrors the 9000 mm point from the far end: full length in mm minus 9000.
             XYZ z2xyz = execTPoint(line,line.Length*304.8 - 9000);
             XYZ z2xyz1 = new XYZ(z2xyz.X, z2xyz.Y, z2xyz.Z + spline.Distance(z2xyz));
@@ -259,8 +259,8 @@ namespace CatenaryTools
             FamilySymbol fs2 = GetFamilySymbolByName(doc, "接触网线");
             fs2.Activate();
 
-           var insatance2= AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs2);
-            List<ElementId> elementIds2 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(insatance2).ToList();
+           var instance2= AdaptiveComponentInstanceUtils.CreateAdaptiveComponentInstance(doc, fs2);
+            List<ElementId> elementIds2 = AdaptiveComponentInstanceUtils.GetInstancePlacementPointElementRefIds(instance2).ToList();
             ReferencePoint yd3 = doc.GetElement(elementIds2[0]) as ReferencePoint;
             ReferencePoint yd4 = doc.GetElement(elementIds2[1]) as ReferencePoint;
             yd3.Position = aConnectorBottom.Origin;
