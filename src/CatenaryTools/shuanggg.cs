@@ -44,8 +44,8 @@ namespace CatenaryTools
 				List<XYZ> aL = new List<XYZ>();
 				for (int i = 0; i < aConList.Count; i++)
 				{
-					XYZ xYZ = new XYZ(aConList[i].Origin.X - LP1.Point.X, aConList[i].Origin.Y - LP1.Point.Y, 0.0);
-					aL.Add(xYZ.Normalize());
+					XYZ xyz = new XYZ(aConList[i].Origin.X - LP1.Point.X, aConList[i].Origin.Y - LP1.Point.Y, 0.0);
+					aL.Add(xyz.Normalize());
 				}
 				AL1.Add(aConList[0]);
 				for (int j = 1; j < aL.Count; j++)
@@ -65,8 +65,8 @@ namespace CatenaryTools
 				List<XYZ> bL = new List<XYZ>();
 				for (int k = 0; k < bConList.Count; k++)
 				{
-					XYZ xYZ = new XYZ(bConList[k].Origin.X - LP2.Point.X, bConList[k].Origin.Y - LP2.Point.Y, 0.0);
-					bL.Add(xYZ.Normalize());
+					XYZ xyz = new XYZ(bConList[k].Origin.X - LP2.Point.X, bConList[k].Origin.Y - LP2.Point.Y, 0.0);
+					bL.Add(xyz.Normalize());
 				}
 				BL1.Add(bConList[0]);
 				for (int l = 1; l < bL.Count; l++)
@@ -177,11 +177,11 @@ namespace CatenaryTools
 			// The stretch between vTD1 and vTD2 is split into 6 equal intervals, giving 7 points
 			// at indices 0 to 6. Index 0 is vTD1 and index 6 is vTD2, which the end droppers below
 			// rely on.
-			XYZ xYZ1 = (vTD2 - vTD1) / 6.0;
+			XYZ xyz1 = (vTD2 - vTD1) / 6.0;
 			for (int g = 1; g <= 5; g++)
 			{
-				XYZ xYZ2 = vTD1 + xYZ1.Multiply(g);
-				aaList1.Add(xYZ2);
+				XYZ xyz2 = vTD1 + xyz1.Multiply(g);
+				aaList1.Add(xyz2);
 			}
 			aaList1.Add(vTD2);
             List<XYZ> conlsi = new List<XYZ>();
@@ -189,8 +189,8 @@ namespace CatenaryTools
             // The catenary's mid control point sits 500 mm below the midpoint of the
             // two top connectors. This must stay equal to the sag used in creatCLS, or dropper
             // lengths will not reach the drawn support cable.
-            XYZ xYZ6 = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 500 / 304.8);
-            conlsi.Add(xYZ6);
+            XYZ xyz6 = new XYZ((aConnectorTop.Origin.X + bConnectorTop.Origin.X) / 2.0, (aConnectorTop.Origin.Y + bConnectorTop.Origin.Y) / 2.0, (aConnectorTop.Origin.Z + bConnectorTop.Origin.Z) / 2.0 - 500 / 304.8);
+            conlsi.Add(xyz6);
             conlsi.Add(bConnectorTop.Origin);
             HermiteSpline hermiteSpline = HermiteSpline.Create(conlsi, false);
             // Only the interior points 1 to 5 get full-length vertical droppers. The two end
@@ -199,32 +199,32 @@ namespace CatenaryTools
             {
                 // This is the shortest distance to the spline, not a vertical drop, but it is
                 // applied as a vertical offset to find the top point.
-                double num = hermiteSpline.Distance(aaList1[h]);//到样条 曲线的距离
-                XYZ xYZ7 = new XYZ(aaList1[h].X, aaList1[h].Y, aaList1[h].Z + num);
-                diaoUList.Add(new Dropper(xYZ7, aaList1[h], num * 304.8,true));
+                double distance = hermiteSpline.Distance(aaList1[h]);//到样条 曲线的距离
+                XYZ xyz7 = new XYZ(aaList1[h].X, aaList1[h].Y, aaList1[h].Z + distance);
+                diaoUList.Add(new Dropper(xyz7, aaList1[h], distance * 304.8,true));
 				
             }
             // The top is lowered by the same 640 mm that is subtracted from the length on the next
             // line, so the top point and the L parameter stay consistent.
-            XYZ xYZ3 = new XYZ(aaList1[0].X, aaList1[0].Y, aaList1[0].Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
-            diaoUList.Add(new Dropper(xYZ3, aaList1[0], hermiteSpline.Distance(aaList1[0]) * 304.8 - 640.0, true));
+            XYZ xyz3 = new XYZ(aaList1[0].X, aaList1[0].Y, aaList1[0].Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
+            diaoUList.Add(new Dropper(xyz3, aaList1[0], hermiteSpline.Distance(aaList1[0]) * 304.8 - 640.0, true));
             // The inclined dropper runs from the shortened end dropper's top to a point above the
             // a-end contact connector, at the same height offset.
-            XYZ xYZ4 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
+            XYZ xyz4 = new XYZ(aConnectorBottom.Origin.X, aConnectorBottom.Origin.Y, aConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[0]) - 640 / 304.8);
             // The second inclined dropper lands on the support cable 9000 mm from the a-end.
-            XYZ xYZ5 = execTPoint(tempLine3, 9000.0);
-            XYZ item3 = new XYZ(xYZ5.X, xYZ5.Y, xYZ5.Z + hermiteSpline.Distance(xYZ5));
-            diaoUList.Add(new Dropper(xYZ3, xYZ4, Line.CreateBound(xYZ3, xYZ4).Length * 304.8,false));
-            diaoUList.Add(new Dropper(xYZ3, item3, Line.CreateBound(xYZ3, item3).Length * 304.8, false));
-            XYZ xYZ9 = new XYZ(aaList1[6].X, aaList1[6].Y, aaList1[6].Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
-            diaoUList.Add(new Dropper(xYZ9, aaList1[6], hermiteSpline.Distance(aaList1[6]) * 304.8 - 640.0, true));
-            XYZ xYZ10 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
+            XYZ xyz5 = execTPoint(tempLine3, 9000.0);
+            XYZ aTopPoint = new XYZ(xyz5.X, xyz5.Y, xyz5.Z + hermiteSpline.Distance(xyz5));
+            diaoUList.Add(new Dropper(xyz3, xyz4, Line.CreateBound(xyz3, xyz4).Length * 304.8,false));
+            diaoUList.Add(new Dropper(xyz3, aTopPoint, Line.CreateBound(xyz3, aTopPoint).Length * 304.8, false));
+            XYZ xyz9 = new XYZ(aaList1[6].X, aaList1[6].Y, aaList1[6].Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
+            diaoUList.Add(new Dropper(xyz9, aaList1[6], hermiteSpline.Distance(aaList1[6]) * 304.8 - 640.0, true));
+            XYZ xyz10 = new XYZ(bConnectorBottom.Origin.X, bConnectorBottom.Origin.Y, bConnectorBottom.Origin.Z + hermiteSpline.Distance(aaList1[6]) - 640 / 304.8);
 			// This mirrors the 9000 mm point from the b-end. On a span shorter than 9000 mm, the
 			// distance becomes negative.
 			XYZ vTD11 = execTPoint(tempLine3, tempLine3.Length * 304.8 - 9000.0);
-			XYZ item4 = new XYZ(vTD11.X, vTD11.Y, vTD11.Z + hermiteSpline.Distance(vTD11));
-            diaoUList.Add(new Dropper(xYZ9, xYZ10, Line.CreateBound(xYZ9, xYZ10).Length * 304.8, false));
-            diaoUList.Add(new Dropper(xYZ9, item4, Line.CreateBound(xYZ9, item4).Length * 304.8, false));
+			XYZ bTopPoint = new XYZ(vTD11.X, vTD11.Y, vTD11.Z + hermiteSpline.Distance(vTD11));
+            diaoUList.Add(new Dropper(xyz9, xyz10, Line.CreateBound(xyz9, xyz10).Length * 304.8, false));
+            diaoUList.Add(new Dropper(xyz9, bTopPoint, Line.CreateBound(xyz9, bTopPoint).Length * 304.8, false));
             return diaoUList;
         }
 
@@ -284,13 +284,13 @@ namespace CatenaryTools
                     if (geometryInstance != null)
                     {
                         GeometryElement symbolGeometry = geometryInstance.SymbolGeometry;
-                        foreach (GeometryObject item2 in symbolGeometry)
+                        foreach (GeometryObject geometryObject in symbolGeometry)
                         {
                             // The type name is compared as a string, so only objects whose exact
                             // type is Solid pass, not subclasses.
-                            if (item2.GetType().ToString() == "Autodesk.Revit.DB.Solid")
+                            if (geometryObject.GetType().ToString() == "Autodesk.Revit.DB.Solid")
                             {
-                                FaceArray faces = (item2 as Solid).Faces;
+                                FaceArray faces = (geometryObject as Solid).Faces;
                                 // This expects the reference plane family's solid to have exactly
                                 // five faces and hosts on the face at index 3. A change to that
                                 // family's geometry changes which face is used.
